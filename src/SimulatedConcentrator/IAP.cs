@@ -1,0 +1,8 @@
+namespace SimulatedConcentrator
+{
+    class IAP
+    {
+        public IAP()
+        { }
+    }
+}
