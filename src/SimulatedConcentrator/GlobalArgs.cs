@@ -2,6 +2,18 @@ using System.Collections.Generic;
 
 namespace SimulatedConcentrator
 {
+    // 频段
+    public enum BandType
+    {
+        BAND0 = 0,
+        BAND1 = 1,
+        BAND2 = 2,
+        BAND3 = 3,
+        BAND8 = 8,
+        BAND9 = 9,
+        BAND10 = 10
+    }
+
     public class GlobalArgs
     {
         // 当前测试模块

@@ -1486,7 +1486,7 @@ namespace SimulatedConcentrator
         /// <param name="_info">发送后显示的报文信息</param>
         /// <param name="_option"></param>
         /// <param name="_sTime"></param>
-        protected void Send(byte[] _data, int _interval, string _info, ShowAndSave.Option _option, long _sTime = 0)
+        protected void Send(byte[] _data, int _interval, string _info, ShowAndSave.Option _option = ShowAndSave.Option.SaveAndSave, long _sTime = 0)
         {
             spConnect.Send(_data);
             if (_interval != 0)
@@ -1549,8 +1549,7 @@ namespace SimulatedConcentrator
 
         protected bool NetTestUpdateExcelTable_COM(string excelPath)
         {
-            Microsoft.Office.Interop.Excel.Application _excel = (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(
-                       Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+            Microsoft.Office.Interop.Excel.Application _excel = new Microsoft.Office.Interop.Excel.Application();
             try
             {
                 _excel.Visible = false;

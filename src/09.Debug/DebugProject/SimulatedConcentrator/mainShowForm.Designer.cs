@@ -1418,6 +1418,7 @@ namespace SimulatedConcentrator
         private void ProgramStart()
         {
             InitializeComponent();
+            addControls();
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.MainShowForm_FormClosed);
         }
 
@@ -1435,6 +1436,7 @@ namespace SimulatedConcentrator
             m_XCaseView.Visible = true;
             m_XCaseView.Margin = new Padding(1);
             splitContainer1.Panel1.Controls.Add(m_XCaseView);
+            m_XCaseView.Init();
 
             logshow = new LogShowAndSave.ShowForm(LogShowAndSave.ShowForm.ShowStyle.INIT, null);
             this.splitContainer1.Panel2.Controls.Add(logshow);

@@ -20,16 +20,16 @@ namespace SimulatedConcentrator
         }
     }
 
+    public  enum TestModule
+    {
+        CCO = 0,
+        STA = 1,
+        CCO_STA = 2
+    }
+
     // test case execution result
     public class XCase
     {
-        public  enum TestModule
-        {
-            CCO = 0,
-            STA = 1,
-            CCO_STA = 2
-        }
-
         public DateTime startTime = System.DateTime.Now;
         public DateTime endTime = System.DateTime.Now;
         public ExecResult.ResultType result = ExecResult.ResultType.Null;

@@ -229,6 +229,10 @@ namespace SimulatedConcentrator
 
                 }
             }
+            else if (new Entity3762(_data) is Entity3762 g && g.IsRightPacket && g.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN10H_F21)
+            {//公共入网检查用国网 10H F21，其回复按国网帧交给 Handle10HF21
+                Handle10HF21(g);
+            }
 
         }
 
