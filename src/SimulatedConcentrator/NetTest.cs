@@ -489,7 +489,6 @@ namespace SimulatedConcentrator
             if (rxThread != null)
             {
                 rxThread.Abort();
-                rxThread.DisableComObjectEagerCleanup();
             }
             Thread _waitEnd = new Thread(delegate ()
             {

@@ -1,0 +1,46 @@
+using System.Linq;
+using ClosedXML.Excel;
+using Xunit;
+
+namespace SimulatedConcentrator.Tests
+{
+    /// <summary>
+    /// 各种集中器类型的组网测试：命令行启动、经虚拟串口对 CCO 模块替身测试一轮、自行结束
+    /// </summary>
+    public class NetworkTestRunTests
+    {
+        /// <summary>
+        /// Node 表中每个电表一行：发送、接收次数与成功率
+        /// </summary>
+        private static void AssertAllMetersRead(XLWorkbook _book)
+        {
+            IXLWorksheet _node = _book.Worksheet("Node");
+            for (int _row = 2; _row <= 4; _row++)
+            {
+                Assert.Equal("00000000000" + (_row - 1), _node.Cell(_row, 2).GetString());
+                Assert.True(_node.Cell(_row, 3).GetDouble() > 0);
+                Assert.Equal(_node.Cell(_row, 3).GetDouble(), _node.Cell(_row, 4).GetDouble());
+                Assert.Equal(1.0, _node.Cell(_row, 6).GetDouble());
+            }
+            Assert.Equal("统计", _node.Cell(5, 1).GetString());
+        }
+
+        [Fact]
+        public void GdwConcurrentReadingRunsOneRoundAndWritesReport()
+        {
+            CableRun _run = CableRun.Start(1, "第一轮复位=True\n");
+
+            foreach (string _step in new[] { "Pause", "Reset", "Clear Archives", "Send Time", "Add CCO Address", "Add 3 address",
+                "sta had associated: 3", "T1 recv", "转换完成" })
+            {
+                Assert.Contains(_step, _run.Log);
+            }
+            Assert.True(_run.Log.IndexOf("Reset") < _run.Log.IndexOf("Clear Archives"));
+            AssertAllMetersRead(_run.Workbook);
+            IXLWorksheet _round = _run.Workbook.Worksheet("Round");
+            Assert.Equal(1.0, _round.Cell(2, 1).GetDouble());
+            Assert.Equal("统计", _round.Cell(3, 1).GetString());
+            Assert.Equal(2, System.IO.Directory.GetFiles(_run.ReportDirectory).Count(f => f.EndsWith(".ini") || f.EndsWith("_addr.txt")));
+        }
+    }
+}
