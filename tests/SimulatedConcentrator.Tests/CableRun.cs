@@ -62,5 +62,21 @@ namespace SimulatedConcentrator.Tests
             _run.Workbook = _xlsx == null ? null : new XLWorkbook(_xlsx);
             return _run;
         }
+
+        /// <summary>
+        /// Node 表中每个电表一行：发送、接收次数与成功率
+        /// </summary>
+        public void AssertAllMetersRead()
+        {
+            IXLWorksheet _node = Workbook.Worksheet("Node");
+            for (int _row = 2; _row <= 4; _row++)
+            {
+                Xunit.Assert.Equal("00000000000" + (_row - 1), _node.Cell(_row, 2).GetString());
+                Xunit.Assert.True(_node.Cell(_row, 3).GetDouble() > 0);
+                Xunit.Assert.Equal(_node.Cell(_row, 3).GetDouble(), _node.Cell(_row, 4).GetDouble());
+                Xunit.Assert.Equal(1.0, _node.Cell(_row, 6).GetDouble());
+            }
+            Xunit.Assert.Equal("统计", _node.Cell(5, 1).GetString());
+        }
     }
 }

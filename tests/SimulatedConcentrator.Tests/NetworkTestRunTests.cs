@@ -9,22 +9,6 @@ namespace SimulatedConcentrator.Tests
     /// </summary>
     public class NetworkTestRunTests
     {
-        /// <summary>
-        /// Node 表中每个电表一行：发送、接收次数与成功率
-        /// </summary>
-        private static void AssertAllMetersRead(XLWorkbook _book)
-        {
-            IXLWorksheet _node = _book.Worksheet("Node");
-            for (int _row = 2; _row <= 4; _row++)
-            {
-                Assert.Equal("00000000000" + (_row - 1), _node.Cell(_row, 2).GetString());
-                Assert.True(_node.Cell(_row, 3).GetDouble() > 0);
-                Assert.Equal(_node.Cell(_row, 3).GetDouble(), _node.Cell(_row, 4).GetDouble());
-                Assert.Equal(1.0, _node.Cell(_row, 6).GetDouble());
-            }
-            Assert.Equal("统计", _node.Cell(5, 1).GetString());
-        }
-
         [Fact]
         public void GdwConcurrentReadingRunsOneRoundAndWritesReport()
         {
@@ -36,7 +20,7 @@ namespace SimulatedConcentrator.Tests
                 Assert.Contains(_step, _run.Log);
             }
             Assert.True(_run.Log.IndexOf("Reset") < _run.Log.IndexOf("Clear Archives"));
-            AssertAllMetersRead(_run.Workbook);
+            _run.AssertAllMetersRead();
             IXLWorksheet _round = _run.Workbook.Worksheet("Round");
             Assert.Equal(1.0, _round.Cell(2, 1).GetDouble());
             Assert.Equal("统计", _round.Cell(3, 1).GetString());
