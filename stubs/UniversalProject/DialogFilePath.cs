@@ -2,6 +2,7 @@
 // 只实现本程序调用的成员：按文件类型弹出打开/保存文件对话框，返回所选路径，取消时返回 ""。
 // 测试接口：PresetPath 不为 null 时，下一次 ReturnOpenPath/ReturnSavePath 不弹对话框，
 // 直接返回该值并把 PresetPath 清为 null（供自动测试“回答”对话框）。
+// 另起进程的命令行运行无法设置该静态字段：其初值取自环境变量 SIMCONC_DIALOG_PATH（未设置时为 null）。
 using System.IO;
 using System.Windows.Forms;
 
@@ -31,7 +32,7 @@ namespace UniversalProject
         /// <summary>
         /// 测试用：不为 null 时代替下一次对话框的结果（用后清空）
         /// </summary>
-        public static string PresetPath;
+        public static string PresetPath = System.Environment.GetEnvironmentVariable("SIMCONC_DIALOG_PATH");
         #endregion
 
         #region 方法

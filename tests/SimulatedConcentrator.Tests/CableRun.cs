@@ -29,7 +29,8 @@ namespace SimulatedConcentrator.Tests
         /// <param name="_type">集中器版本序号（类型框中的位置）</param>
         /// <param name="_extraBasic">基本项中追加的行</param>
         /// <param name="_ccoArgs">CCO 模块替身的选项，如 --silent 000000000002</param>
-        public static CableRun Start(int _type, string _extraBasic = "", string _ccoArgs = "", string _programArgsTail = "")
+        /// <param name="_dialogPath">程序中文件对话框的回答（环境变量 SIMCONC_DIALOG_PATH），如升级文件 .bin</param>
+        public static CableRun Start(int _type, string _extraBasic = "", string _ccoArgs = "", string _programArgsTail = "", string _dialogPath = null)
         {
             string _wf = Path.Combine(Path.GetTempPath(), "sc_run_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_wf);
@@ -45,6 +46,10 @@ namespace SimulatedConcentrator.Tests
                 UseShellExecute = false
             };
             _psi.EnvironmentVariables["CCO_ARGS"] = _ccoArgs;
+            if (_dialogPath != null)
+            {
+                _psi.EnvironmentVariables["SIMCONC_DIALOG_PATH"] = _dialogPath;
+            }
             using (Process _p = Process.Start(_psi))
             {
                 if (!_p.WaitForExit(300000))

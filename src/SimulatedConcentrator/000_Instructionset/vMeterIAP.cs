@@ -37,6 +37,7 @@ namespace SimulatedConcentrator
             CellStyle.Font = new System.Drawing.Font("宋体", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
             CellStyle.WrapMode = DataGridViewTriState.True;
             CellStyle.BackColor = SystemColors.Window;
+            CellStyle.ForeColor = SystemColors.WindowText;//Mono 不像 .NET 那样用表格的前景色补全空的 ForeColor，不设则文字不可见
             CellStyle.SelectionBackColor = SystemColors.Highlight;
             CellStyle.SelectionForeColor = SystemColors.HighlightText;
             CellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
