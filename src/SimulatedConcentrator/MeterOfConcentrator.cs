@@ -110,6 +110,7 @@ namespace SimulatedConcentrator
             xDGVColumnCellStyle.BackColor = SystemColors.Window;
             xDGVColumnCellStyle.SelectionBackColor = SystemColors.Highlight;
             xDGVColumnCellStyle.SelectionForeColor = SystemColors.HighlightText;
+            xDGVColumnCellStyle.ForeColor = SystemColors.ControlText;//Mono 不会像 .NET 那样补上空的前景色
             xDGVColumnCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
             StatisticShow.DefaultCellStyle = xDGVColumnCellStyle;
             //隔一行变色

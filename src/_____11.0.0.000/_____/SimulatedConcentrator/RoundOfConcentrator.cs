@@ -535,6 +535,7 @@ namespace SimulatedConcentrator
             showRowStyle.BackColor = SystemColors.Window;
             showRowStyle.SelectionBackColor = SystemColors.Highlight;
             showRowStyle.SelectionForeColor = SystemColors.HighlightText;
+            showRowStyle.ForeColor = SystemColors.ControlText;//Mono 不会像 .NET 那样补上空的前景色
             showRowStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
             StatisticShow.DefaultCellStyle = showRowStyle;
             DataGridViewCellStyle altStyle = new DataGridViewCellStyle();
