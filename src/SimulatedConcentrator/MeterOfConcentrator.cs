@@ -304,6 +304,7 @@ namespace SimulatedConcentrator
                     if (dataUnitListSend[i].IsMatchData(dars[j].data, dars[j].fType))
                     {
                         dataUnitListSend.RemoveAt(i);
+                        result = !_isGDW;//南网一表可并发多个任务，本任务的数据单元收到即完整接收
                         break;
                     }
                 }
