@@ -7,7 +7,7 @@ namespace SimulatedConcentrator.Tests
     /// <summary>
     /// 各种集中器类型的组网测试：命令行启动、经虚拟串口对 CCO 模块替身测试一轮、自行结束
     /// </summary>
-    public class NetworkTestRunTests
+    public partial class NetworkTestRunTests
     {
         [Fact]
         public void GdwConcurrentReadingRunsOneRoundAndWritesReport()
