@@ -1460,7 +1460,7 @@ namespace SimulatedConcentrator
 
             recordLog.ShowSave(isInvoked.ToString(), "isInvoked", ShowAndSave.Option.FOR_DEBUG,0);
 
-            if (isInvoked)
+            if (autoStart)
             {
                 netTestStart_button_Click(null, null);
                 netTestStart_button.Enabled = true;
