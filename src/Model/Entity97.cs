@@ -48,18 +48,7 @@ namespace Model
         {
             int _di = Convert.ToInt32(_dataSign);
             byte[] _content = new byte[] { (byte)(_di & 0xFF), (byte)((_di >> 8) & 0xFF) }.Concat(_data ?? new byte[0]).ToArray();
-            byte[] _addr = _broadcast ? Enumerable.Repeat((byte)0x99, 6).ToArray() : _address;
-
-            List<byte> _frame = new List<byte> { 0x68 };
-            _frame.AddRange(_addr.Reverse());
-            _frame.Add(0x68);
-            _frame.Add((byte)_type);
-            _frame.Add((byte)_content.Length);
-            _frame.AddRange(_content.Select(b => (byte)(b + 0x33)));
-            _frame.Add((byte)_frame.Sum(b => b));
-            _frame.Add(0x16);
-            _frame.InsertRange(0, Enumerable.Repeat((byte)0xFE, _feCount));
-            Data = _frame.ToArray();
+            Data = new Entity645((byte)_type, _content, _address, _feCount, _broadcast).Data;
             Payload = _data ?? new byte[0];
         }
 
@@ -68,23 +57,9 @@ namespace Model
         /// </summary>
         public Entity97(byte[] _data)
         {
-            int _s = 0;
-            while (_s < _data.Length && _data[_s] == 0xFE)
-            {
-                _s++;
-            }
-            if (_data.Length - _s < 12 || _data[_s] != 0x68 || _data[_s + 7] != 0x68)
-            {
-                throw new ArgumentException("不是 DL/T 645-1997 帧");
-            }
-            int _len = _data[_s + 9];
-            if (_s + 12 + _len > _data.Length || _data[_s + 11 + _len] != 0x16
-                || (byte)_data.Skip(_s).Take(10 + _len).Sum(b => b) != _data[_s + 10 + _len])
-            {
-                throw new ArgumentException("DL/T 645-1997 帧长度或校验错误");
-            }
-            Data = _data.Skip(_s).Take(12 + _len).ToArray();
-            Payload = _data.Skip(_s + 12).Take(_len - 2).Select(b => (byte)(b - 0x33)).ToArray();
+            Entity645 _frame = new Entity645(_data);    //帧结构与 645-2007 相同
+            Data = _frame.Data;
+            Payload = _frame.dataArea.GetBytes().Skip(2).ToArray();
         }
 
         #endregion

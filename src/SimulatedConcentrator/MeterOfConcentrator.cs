@@ -746,6 +746,7 @@ namespace SimulatedConcentrator
                         RecvNum += 1;
                     }
                     lastReadTime = _last;
+                    PhaseInfo = _phaseInfo;
                     All_Time += _ts;
                     if (_ts > maxTime)
                     {
@@ -822,7 +823,7 @@ namespace SimulatedConcentrator
             }
             private int All_lvl { get; set; }
             public int EventCounter { get; set; }
-            public int PhaseInfo { get; }
+            public int PhaseInfo { get; private set; }
             public string LastReadTime
             {
                 get { return lastReadTime.ToString("yyyy-MM-dd HH:mm:ss"); }

@@ -40,6 +40,7 @@ namespace SimulatedConcentrator.Tests
             for (int _row = 2; _row <= 4; _row++)
             {
                 Assert.Equal(2.0, _node.Cell(_row, 3).GetDouble());
+                Assert.Equal("1", _node.Cell(_row, 14).GetString());    //06H F2 上报的实测相位
             }
             IXLWorksheet _round = _run.Workbook.Worksheet("Round");
             Assert.Equal(new[] { 6.0, 6.0 }, new[] { _round.Cell(2, 6).GetDouble(), _round.Cell(2, 7).GetDouble() });
