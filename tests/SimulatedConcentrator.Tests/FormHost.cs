@@ -1,33 +1,32 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
 namespace SimulatedConcentrator.Tests
 {
     /// <summary>
-    /// 在独立的 STA 线程上按 Program.Main 的方式运行主窗体，供测试按名称查找和操作控件
+    /// 在独立的 STA 线程上经 Program.Main 运行主窗体，供测试按名称查找和操作控件
     /// </summary>
     internal sealed class FormHost
     {
         public mainShowForm Form { get; private set; }
 
         /// <summary>
-        /// 创建并显示主窗体，等待其 Shown 事件（载入配置）完成
+        /// 经 Program.Main 创建并显示主窗体，等待其 Shown 事件（载入配置）完成
         /// </summary>
         public static FormHost Start(params string[] _args)
         {
             FormHost _host = new FormHost();
-            ManualResetEventSlim _shown = new ManualResetEventSlim();
-            Thread _ui = new Thread(() =>
-            {
-                _host.Form = _args.Length != 0 ? new mainShowForm(_args) : new mainShowForm();
-                _host.Form.Shown += (s, e) => _shown.Set();
-                Application.Run(_host.Form);
-            });
+            mainShowForm[] _before = Application.OpenForms.OfType<mainShowForm>().ToArray();
+            Thread _ui = new Thread(() => typeof(mainShowForm).Assembly.GetType("SimulatedConcentrator.Program")
+                .GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { _args }));
             _ui.SetApartmentState(ApartmentState.STA);
             _ui.IsBackground = true;
             _ui.Start();
-            if (!_shown.Wait(30000))
+            if (!WaitFor(() => (_host.Form = Application.OpenForms.OfType<mainShowForm>().Except(_before).FirstOrDefault()) != null
+                && _host.Field<object>("recordLog") != null, 30000))
             {
                 throw new TimeoutException("主窗体未显示");
             }
@@ -61,7 +60,7 @@ namespace SimulatedConcentrator.Tests
         /// </summary>
         public T Field<T>(string _name)
         {
-            return (T)typeof(mainShowForm).GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Form);
+            return (T)typeof(mainShowForm).GetField(_name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
         }
 
         /// <summary>
@@ -78,6 +77,20 @@ namespace SimulatedConcentrator.Tests
             {
                 Do(_button.PerformClick);
             }
+        }
+
+        /// <summary>
+        /// 像鼠标一样点击（经消息循环投递按下/抬起消息），处理中逃出的异常如实际点击一样交给 Application.ThreadException
+        /// </summary>
+        public void MouseClick(string _name)
+        {
+            Control _control = Find<Control>(_name);
+            Type _xplatUI = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI");
+            Type _msg = typeof(Form).Assembly.GetType("System.Windows.Forms.Msg");
+            MethodInfo _post = _xplatUI.GetMethod("PostMessage", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(IntPtr), _msg, typeof(IntPtr), typeof(IntPtr) }, null);
+            IntPtr _handle = Get(() => _control.Handle);
+            _post.Invoke(null, new object[] { _handle, Enum.ToObject(_msg, 0x0201), (IntPtr)1, (IntPtr)0x00050005 });
+            _post.Invoke(null, new object[] { _handle, Enum.ToObject(_msg, 0x0202), IntPtr.Zero, (IntPtr)0x00050005 });
         }
 
         /// <summary>

@@ -171,5 +171,16 @@ namespace SimulatedConcentrator.Tests
             _clickFirst();
             Assert.Equal(0, _host.Get(() => _grid.Rows.Count));
         }
+
+        [Fact]
+        public void EscapedErrorIsAppendedToErrorLog()
+        {
+            FormHost _host = FormHost.Start();
+            string _log = Application.StartupPath + "\\模拟集中器Error.log";
+            long _before = File.Exists(_log) ? new FileInfo(_log).Length : 0;
+            _host.MouseClick("netTestfileDirectory_button");   // 此处没有 Explorer.exe：异常逃出按钮处理
+            Assert.True(FormHost.WaitFor(() => File.Exists(_log) && new FileInfo(_log).Length > _before, 10000));
+            Assert.Contains("UI_Thread", File.ReadAllText(_log, System.Text.Encoding.Default));
+        }
     }
 }
