@@ -42,10 +42,9 @@ namespace LogShowAndSave
         /// 加一个日志页
         /// </summary>
         /// <param name="_name">页名</param>
-        /// <param name="_logPath">该页的日志文件路径，为 null 时不保存</param>
-        /// <param name="_maxLines">该页最多保留的行数</param>
-        /// <returns>该页的日志显示与保存对象</returns>
-        public ShowAndSave Add(string _name, string _logPath, int _maxLines)
+        /// <param name="_logPath">该页的日志文件路径（本程序传 null，不使用）</param>
+        /// <param name="_maxLines">该页最多保留的行数（不使用）</param>
+        public void Add(string _name, string _logPath, int _maxLines)
         {
             RichTextBox _box = new RichTextBox { Dock = DockStyle.Fill, Name = _name, ReadOnly = true, WordWrap = false };
             if (font != null)
@@ -55,7 +54,6 @@ namespace LogShowAndSave
             TabPage _page = new TabPage(_name) { Name = _name };
             _page.Controls.Add(_box);
             tabControl.TabPages.Add(_page);
-            return new ShowAndSave(_box, _logPath, _maxLines);
         }
         #endregion
     }
