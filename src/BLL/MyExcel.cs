@@ -29,7 +29,7 @@ namespace BLL
         /// 创建 Excel 文件（首次建 sheet 时写到磁盘）
         /// </summary>
         /// <param name="_path">文件路径</param>
-        /// <param name="_isCover">true：删除同名旧文件；false：已有文件时打开它</param>
+        /// <param name="_isCover">true：删除同名旧文件</param>
         public void CreatExcel(string _path, bool _isCover)
         {
             lock (excelLock)
@@ -38,21 +38,19 @@ namespace BLL
                 {
                     File.Delete(_path);
                 }
-                OpenFile(_path);
+                filePath = _path;
+                workbook = new XLWorkbook();
             }
         }
 
         /// <summary>
-        /// 切换到指定文件（与当前文件相同时不动作）
+        /// 指定保存到的文件
         /// </summary>
         public void UpdateConnectionStr(string _path)
         {
             lock (excelLock)
             {
-                if (workbook == null || _path != filePath)
-                {
-                    OpenFile(_path);
-                }
+                filePath = _path;
             }
         }
 
@@ -70,16 +68,6 @@ namespace BLL
                     workbook = null;
                 }
             }
-        }
-
-        private void OpenFile(string _path)
-        {
-            if (workbook != null)
-            {
-                workbook.Dispose();
-            }
-            filePath = _path;
-            workbook = File.Exists(_path) ? new XLWorkbook(_path) : new XLWorkbook();
         }
 
         private void Save()
@@ -114,7 +102,11 @@ namespace BLL
                     }
                     workbook.Worksheets.Delete(_sheetName);
                 }
-                CreatSheet(_sheetName, _title);
+                IXLWorksheet _sheet = workbook.Worksheets.Add(_sheetName);
+                for (int i = 0; i < _title.Length; i++)
+                {
+                    _sheet.Cell(1, i + 1).Value = _title[i];
+                }
                 Save();
             }
         }
@@ -122,12 +114,12 @@ namespace BLL
         /// <summary>
         /// 在 sheet 末尾插入一行，数据按标题对应到列（以文本写入）
         /// </summary>
-        /// <param name="_isCreatSheet">true：sheet 不存在时先按标题创建</param>
+        /// <param name="_isCreatSheet">不使用：sheet 由 CreatExcelSheet 创建</param>
         public void insertRowToExcelSheet(string _sheetName, string[] _title, string[] _data, bool _isCreatSheet)
         {
             lock (excelLock)
             {
-                IXLWorksheet _sheet = GetSheet(_sheetName, _title, _isCreatSheet);
+                IXLWorksheet _sheet = GetSheet(_sheetName);
                 if (_sheet == null)
                 {
                     return;
@@ -141,13 +133,13 @@ namespace BLL
         /// <summary>
         /// 更新关键列 _keyColumnName 的值为 _keyValue 的那一行
         /// </summary>
-        /// <param name="_isCreatSheet">true：sheet 不存在时先按标题创建</param>
+        /// <param name="_isCreatSheet">不使用：sheet 由 CreatExcelSheet 创建</param>
         /// <returns>是否找到并更新</returns>
         public bool updateRowToExcel(string _sheetName, string[] _title, string[] _data, string _keyValue, string _keyColumnName, bool _isCreatSheet)
         {
             lock (excelLock)
             {
-                IXLWorksheet _sheet = GetSheet(_sheetName, _title, _isCreatSheet);
+                IXLWorksheet _sheet = GetSheet(_sheetName);
                 if (_sheet == null)
                 {
                     return false;
@@ -171,25 +163,15 @@ namespace BLL
             }
         }
 
-        private IXLWorksheet CreatSheet(string _sheetName, string[] _title)
-        {
-            IXLWorksheet _sheet = workbook.Worksheets.Add(_sheetName);
-            for (int i = 0; i < _title.Length; i++)
-            {
-                _sheet.Cell(1, i + 1).Value = _title[i];
-            }
-            return _sheet;
-        }
-
         /// <summary>
-        /// 取 sheet；文件未打开，或 sheet 不存在且不创建时返回 null
+        /// 取 sheet；文件未打开或 sheet 不存在时返回 null
         /// </summary>
-        private IXLWorksheet GetSheet(string _sheetName, string[] _title, bool _isCreatSheet)
+        private IXLWorksheet GetSheet(string _sheetName)
         {
             IXLWorksheet _sheet = null;
-            if (workbook != null && !workbook.TryGetWorksheet(_sheetName, out _sheet) && _isCreatSheet)
+            if (workbook != null)
             {
-                _sheet = CreatSheet(_sheetName, _title);
+                workbook.TryGetWorksheet(_sheetName, out _sheet);
             }
             return _sheet;
         }

@@ -17,7 +17,6 @@ namespace BLL
         /// </summary>
         private const int readTimeoutMs = 100;
         private readonly ProtocolReceiveClass receiver;
-        private readonly Action<string> showMessage;
         private SerialPort port;
         private volatile Thread readThread;
         private volatile bool isPause;
@@ -41,17 +40,10 @@ namespace BLL
 
         #region 构造
         /// <param name="_receiver">接收数据的解析类</param>
-        public SerialPortConnect(ProtocolReceiveClass _receiver)
-            : this(_receiver, null)
-        {
-        }
-
-        /// <param name="_receiver">接收数据的解析类</param>
-        /// <param name="_showMessage">打开失败等提示的输出；为 null 时弹出消息框</param>
-        public SerialPortConnect(ProtocolReceiveClass _receiver, Action<string> _showMessage)
+        /// <param name="_showMessage">不使用（调用方均传 null）：打开失败时弹出消息框</param>
+        public SerialPortConnect(ProtocolReceiveClass _receiver, Action<string> _showMessage = null)
         {
             receiver = _receiver;
-            showMessage = _showMessage;
         }
         #endregion
 
@@ -79,15 +71,7 @@ namespace BLL
             }
             catch (Exception ex)
             {
-                string _info = "串口" + port.PortName + "打开失败：" + ex.Message;
-                if (showMessage != null)
-                {
-                    showMessage(_info);
-                }
-                else
-                {
-                    MessageBox.Show(_info, "提示");
-                }
+                MessageBox.Show("串口" + port.PortName + "打开失败：" + ex.Message, "提示");
                 return false;
             }
         }

@@ -1,10 +1,10 @@
-/* Stand-in for the line of a real serial port (part of the virtual serial cable: socat pty pair).
- * A pseudo terminal has no modem signals and no parity bit, so Mono's SerialPort.Open fails on it:
- *  - ioctl TIOCMGET/TIOCMSET/TIOCMBIS/TIOCMBIC (read/set DTR, RTS ...) give ENOTTY on a pty;
- *  - glibc's tcsetattr reports EINVAL when the pty drops PARENB (Parity.Even/Odd) or a 5-7 bit size.
- * Loaded with LD_PRELOAD, this answers the four modem ioctls on a pty with 0 (keeping the bits last
- * set), sets a pty's attributes without parity and with 8 bits, and passes everything else on.
- * Build: gcc -shared -fPIC -o ptyshim.so ptyshim.c -ldl */
+/* 替身：代替真实串口的线路（虚拟串口线的一部分：socat 建立的 pty 对）。
+ * 伪终端没有 modem 信号，也没有校验位，所以 Mono 的 SerialPort.Open 在其上会失败：
+ *  - ioctl TIOCMGET/TIOCMSET/TIOCMBIS/TIOCMBIC（读/设 DTR、RTS ……）在 pty 上返回 ENOTTY；
+ *  - pty 丢掉 PARENB（Parity.Even/Odd）或 5-7 位数据位时，glibc 的 tcsetattr 报 EINVAL。
+ * 用 LD_PRELOAD 加载后，本库对 pty 上的这四个 modem ioctl 返回 0（保留最后一次设置的位），
+ * 设置 pty 属性时去掉校验并改用 8 位数据位，其余调用原样转交。
+ * 构建：gcc -shared -fPIC -o ptyshim.so ptyshim.c -ldl */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <stdarg.h>
@@ -13,9 +13,9 @@
 #include <sys/sysmacros.h>
 #include <termios.h>
 
-static int modemBits;   /* the line's signals as last set (DTR, RTS ...) */
+static int modemBits;   /* 线路信号，取最后一次设置的值（DTR、RTS ……） */
 
-/* Unix98 pty slave (/dev/pts/N: majors 136-143) */
+/* Unix98 pty 从设备（/dev/pts/N：主设备号 136-143） */
 static int isPty(int fd)
 {
     struct stat st;

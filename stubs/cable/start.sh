@@ -1,16 +1,16 @@
 #!/usr/bin/env bash
-# Stand-in for the serial cable between the concentrator program and the CCO module:
-# socat makes a pty pair, the program's end is the link COM1 in the working folder (the program
-# appends the port name to report paths, so it must not contain '/'), the other end (.cco) goes
-# to the CCO module stand-in (stubs/cco/cco_module.py).  ptyshim.so (LD_PRELOAD) lets Mono's
-# SerialPort open a pty.  The program runs in the working folder; when it exits, socat and the
-# stand-in are stopped.
+# 替身：代替集中器程序与 CCO 模块之间的串口线：
+# socat 建立一对 pty，程序一端是工作文件夹中的链接 COM1（程序把端口名
+# 拼进报告路径，所以端口名中不能含 '/'），另一端（.cco）接 CCO 模块替身
+# （stubs/cco/cco_module.py）。ptyshim.so（LD_PRELOAD）让 Mono 的 SerialPort
+# 能打开 pty。程序在工作文件夹中运行；程序退出时，socat 和替身
+# 随之停止。
 #
 #   stubs/cable/start.sh <working folder> [program args...]
 #   CCO_ARGS="--silent 000000000002" stubs/cable/start.sh /tmp/wf true /tmp/wf/test.ini
 #
-# Environment: CCO_ARGS (extra stand-in options), CCO_LOG (stand-in log file, written anew,
-# default <wf>/cco.log), PROGRAM (the .exe; default src/bin/Debug/net48/SimulatedConcentrator.exe).
+# 环境变量：CCO_ARGS（替身的附加选项），CCO_LOG（替身的日志文件，每次重新写，
+# 默认 <wf>/cco.log），PROGRAM（.exe；默认 src/bin/Debug/net48/SimulatedConcentrator.exe）。
 set -euo pipefail
 
 here="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
@@ -21,7 +21,7 @@ shift
 program="${PROGRAM:-$repo/src/bin/Debug/net48/SimulatedConcentrator.exe}"
 ccolog="${CCO_LOG:-$wf/cco.log}"
 
-# The shim, built once (rebuilt when its source is newer).
+# shim 只构建一次（其源文件较新时重新构建）。
 shim="${TMPDIR:-/tmp}/simconc-cable/ptyshim.so"
 if [ ! -f "$shim" ] || [ "$here/ptyshim.c" -nt "$shim" ]; then
     mkdir -p "$(dirname "$shim")"
@@ -47,7 +47,7 @@ for _ in $(seq 50); do [ -e "$wf/COM1" ] && [ -e "$wf/.cco" ] && break; sleep 0.
 # shellcheck disable=SC2086
 python3 "$repo/stubs/cco/cco_module.py" "$wf/.cco" ${CCO_ARGS:-} 2>"$ccolog" &
 pids+=($!)
-# start the program only when the stand-in holds its end (bytes sent before that may be lost)
+# 等替身占住它那一端后才启动程序（在此之前发出的字节可能丢失）
 for _ in $(seq 50); do grep -q "CCO stand-in on" "$ccolog" 2>/dev/null && break; sleep 0.1; done
 
 run=(env LD_PRELOAD="$shim" mono "$program" "$@")

@@ -1,17 +1,17 @@
 #!/usr/bin/env python3
-"""Stand-in for the CCO module (the local power-line-carrier communication module that the
-concentrator drives over a serial line) and for the electricity meters behind it.
+"""替身：代替 CCO 模块（集中器经串口驱动的本地电力线载波通信模块）
+及其后面的电能表。
 
-A plain device stand-in, Python 3 standard library only.  It opens its end of the virtual serial
-cable (a pty made by socat, see stubs/cable/start.sh), splits Q/GDW 1376.2 frames out of the byte
-stream and answers them as the module would (GDW side; the Southern Grid side is in south.py).
+普通的设备替身，只用 Python 3 标准库。它打开虚拟串口线
+（socat 建立的 pty，见 stubs/cable/start.sh）的自己一端，从字节流中切出 Q/GDW 1376.2 帧，
+并像模块那样应答（GDW 部分；南方电网部分在 south.py 中）。
 
     python3 stubs/cco/cco_module.py <device> [--silent <12-digit meter address>]...
 
-A --silent meter never answers.  Every frame in and out is logged to stderr
-("<<" program -> module, ">>" module -> program).
+用 --silent 指定的电表从不应答。收发的每一帧都记录到 stderr
+（"<<" 程序 -> 模块，">>" 模块 -> 程序）。
 
-Module API for south.py: send(frame), meters, master, answer_meter(frames), checksum(bs).
+供 south.py 使用的模块接口：send(frame)、meters、master、answer_meter(frames)、checksum(bs)。
 """
 import itertools
 import os
@@ -23,22 +23,22 @@ import termios
 import time
 import tty
 
-sys.modules.setdefault('cco_module', sys.modules[__name__])  # south.py may "import cco_module"
-sys.dont_write_bytecode = True                                # no __pycache__ in the work tree
+sys.modules.setdefault('cco_module', sys.modules[__name__])  # south.py 可以 "import cco_module"
+sys.dont_write_bytecode = True                                # 工作树中不产生 __pycache__
 
-# ---------------------------------------------------------------- state shared with south.py
-master = bytearray(6)   # master (concentrator) address, display order ("000000000001" -> 00 .. 01)
-meters = []             # added meters: 6-byte display-order addresses, in the order added
-silent = set()          # meters that never answer (display order)
-version = 0x0100        # software version reported by 10H F112; +1 after each finished file transfer
+# ---------------------------------------------------------------- 与 south.py 共享的状态
+master = bytearray(6)   # 主节点（集中器）地址，显示顺序（"000000000001" -> 00 .. 01）
+meters = []             # 已添加的电表：6 字节显示顺序地址，按添加先后排列
+silent = set()          # 从不应答的电表（显示顺序）
+version = 0x0100        # 10H F112 上报的软件版本；每完成一次文件传输 +1
 
-METER_DATA = bytes([0x12, 0x34, 0x56, 0x78])   # the 4 data bytes every meter answers a read with
-CONFIRM = bytes([0xFF, 0xFF, 0x00, 0x00])       # 00H F1 data unit: command state, wait time
+METER_DATA = bytes([0x12, 0x34, 0x56, 0x78])   # 每块电表应答读数据时给出的 4 个数据字节
+CONFIRM = bytes([0xFF, 0xFF, 0x00, 0x00])       # 00H F1 数据单元：command state, wait time
 
 _fd = None
 _wlock = threading.Lock()
-_seqs = itertools.count(1)   # the module's own SEQ counter (frames it starts itself)
-_mode = 1               # communication mode (C bits 0-5), taken from the program's last frame
+_seqs = itertools.count(1)   # 模块自己的 SEQ 计数器（用于它主动发起的帧）
+_mode = 1               # 通信方式（C 的 bit 0-5），取自程序最近发来的一帧
 
 
 def checksum(bs):
@@ -54,7 +54,7 @@ def log(text):
 
 
 def send(frame, note=''):
-    """Write one frame to the program (note: what it is, for the log)."""
+    """向程序写出一帧（note：这是什么帧，供日志用）。"""
     with _wlock:
         log('>> %s%s' % (note and note + ' ', hexs(frame)))
         view = memoryview(frame)
@@ -66,15 +66,15 @@ def next_seq():
     return next(_seqs) & 0xFF
 
 
-# ---------------------------------------------------------------- Q/GDW 1376.2 frames
+# ---------------------------------------------------------------- Q/GDW 1376.2 帧
 class Gdw:
-    """A parsed 1376.2 frame: 68 L L C R(6) [A] AFN DT1 DT2 DATA CS 16."""
+    """解析后的 1376.2 帧：68 L L C R(6) [A] AFN DT1 DT2 DATA CS 16。"""
 
     def __init__(self, f):
         self.c, r = f[3], f[4:10]
         self.up, self.mode, self.seq = bool(self.c & 0x80), self.c & 0x3F, r[5]
         p, self.addrs = 10, []
-        if r[0] & 0x04:                      # comm-module flag: source, relays, destination
+        if r[0] & 0x04:                      # 通信模块标识：source, relays, destination
             n = 2 + (0 if self.up else r[0] >> 4)
             self.addrs = [bytes(reversed(f[p + 6 * i:p + 6 * i + 6])) for i in range(n)]
             p += 6 * n
@@ -83,23 +83,23 @@ class Gdw:
 
 
 def gdw(afn, fn, data=b'', seq=None, src=None, dst=None, prm=0, mode=None):
-    """Build an UPLINK frame; src/dst (display order) give the address field A."""
+    """组上行帧；src/dst（显示顺序）给出地址域 A。"""
     a = bytes(reversed(src)) + bytes(reversed(dst)) if src else b''
-    r = bytes([0x04 if a else 0x00, 0x10, 0, 0, 0, next_seq() if seq is None else seq])  # phase 1
+    r = bytes([0x04 if a else 0x00, 0x10, 0, 0, 0, next_seq() if seq is None else seq])  # 相位 1
     body = bytes([0x80 | prm << 6 | (_mode if mode is None else mode)]) + r + a \
         + bytes([afn, 1 << (fn - 1) % 8, (fn - 1) // 8]) + bytes(data)
     return b'\x68' + (len(body) + 5).to_bytes(2, 'little') + body + bytes([checksum(body), 0x16])
 
 
 def up(afn, fn, data=b'', seq=None, **kw):
-    """Build and send an uplink frame."""
+    """组上行帧并发送。"""
     seq = next_seq() if seq is None else seq
     send(gdw(afn, fn, data, seq, **kw), '%02XH F%d seq=%02X' % (afn, fn, seq))
 
 
 def take_frames(buf, stale=False):
-    """Cut the complete 68 L L ... CS 16 frames off the front of buf (a bytearray).
-    stale: no more bytes are coming for now, so an unfinished start is noise."""
+    """从 buf（bytearray）前部切下完整的 68 L L ... CS 16 帧。
+    stale：暂时不会再有字节到来，所以未收完的帧开头算作噪声。"""
     frames = []
     while buf:
         i = buf.find(0x68)
@@ -126,9 +126,9 @@ def take_frames(buf, stale=False):
     return frames
 
 
-# ---------------------------------------------------------------- simulated meters (DL/T 645)
+# ---------------------------------------------------------------- 模拟电表（DL/T 645）
 def split645(bs):
-    """The 645-2007 / 645-1997 frames in bs (FE wake-up bytes and other noise skipped)."""
+    """bs 中的 645-2007 / 645-1997 帧（跳过 FE 唤醒字节和其他噪声）。"""
     out, i = [], 0
     while i + 12 <= len(bs):
         if bs[i] == 0x68 and bs[i + 7] == 0x68:
@@ -143,39 +143,39 @@ def split645(bs):
 
 
 def meter_reply(req):
-    """The reply of the meter the request names, b'' for a silent meter."""
+    """请求所指电表的应答，静默电表为 b''。"""
     addr, c, data = req[1:7], req[8], req[10:10 + req[9]]
     if bytes(reversed(addr)) in silent:
         return b''
     plus33 = bytes((b + 0x33) & 0xFF for b in METER_DATA)
-    if c == 0x11:                       # 645-2007 read: DI(4) + 4 data bytes
+    if c == 0x11:                       # 645-2007 读数据：DI(4) + 4 个数据字节
         c, body = 0x91, data[:4] + plus33
-    elif c == 0x01:                     # 645-1997 read: DI(2) + 4 data bytes
+    elif c == 0x01:                     # 645-1997 读数据：DI(2) + 4 个数据字节
         c, body = 0x81, data[:2] + plus33
-    else:                               # any other command: normal reply, no data
+    else:                               # 其他命令：正常应答，无数据
         c, body = 0x80 | (c & 0x1F), b''
     f = b'\x68' + addr + bytes([0x68, c, len(body)]) + body
     return f + bytes([checksum(f), 0x16])
 
 
 def answer_meter(frames):
-    """Pass each 645/97 frame to its meter; the replies back to back (b'' if none answers)."""
+    """把每个 645/97 帧交给它的电表；返回首尾相接的各应答（无电表应答时为 b''）。"""
     return b''.join(meter_reply(f) for f in split645(frames))
 
 
 def reply_source(reply):
-    """The answering meter (display order) of a reply."""
+    """应答帧来自的电表（显示顺序）。"""
     return bytes(reversed(reply[1:7]))
 
 
-# ---------------------------------------------------------------- routing mode (12H F1 .. 12H F2)
+# ---------------------------------------------------------------- 路由模式（12H F1 .. 12H F2）
 route_on = threading.Event()
-route_gen = 0                    # +1 at each 12H F1: a running pass starts again
-route_q = queue.Queue()          # the program's 14H F1 / 00H F1 downlinks, for the router
+route_gen = 0                    # 每次 12H F1 时 +1：进行中的一轮重新开始
+route_q = queue.Queue()          # 程序发来的 14H F1 / 00H F1 下行帧，交给路由线程
 
 
 def route_wait(afn, fn, seq, timeout):
-    """The program's downlink afn/fn carrying seq, or None after timeout seconds."""
+    """程序发来的、带 seq 的下行 afn/fn 帧；timeout 秒后仍未收到则为 None。"""
     end = time.time() + timeout
     while time.time() < end:
         try:
@@ -188,22 +188,22 @@ def route_wait(afn, fn, seq, timeout):
 
 
 def route_meter(i, gen):
-    """Ask 14H F1 for meter i until the program says done (True); False: no answer / silent."""
+    """为电表 i 发 14H F1 询问，直到程序表示完成（True）；False：无应答 / 静默。"""
     while route_on.is_set() and gen == route_gen and i < len(meters):
         addr, seq = meters[i], next_seq()
         up(0x14, 1, bytes([1]) + bytes(reversed(addr)) + (i + 1).to_bytes(2, 'little'), seq, prm=1)
         g = route_wait(0x14, 1, seq, 5)
         if g is None or not g.data:
             return False
-        if g.data[0] != 0x02:                        # 01: nothing more to read for this meter
+        if g.data[0] != 0x02:                        # 01：此电表已无需再抄
             return True
         reply = answer_meter(g.data[3:3 + g.data[2]])
-        if not reply:                                # silent meter: the program counts a timeout
+        if not reply:                                # 静默电表：程序计一次超时
             return False
         seq = next_seq()
         up(0x06, 2, (i + 1).to_bytes(2, 'little') + bytes([0x02, 0, 0, len(reply)]) + reply,
            seq, src=reply_source(reply), dst=master, prm=1)
-        route_wait(0x00, 1, seq, 3)                  # the program confirms the report
+        route_wait(0x00, 1, seq, 3)                  # 程序确认此次上报
     return False
 
 
@@ -219,9 +219,9 @@ def router():
         time.sleep(0.05)
 
 
-# ---------------------------------------------------------------- GDW request handling
+# ---------------------------------------------------------------- GDW 请求处理
 def node_list(start, count, record):
-    """Records of nodes start..start+count-1; node 1 is the CCO, then the meters."""
+    """节点 start..start+count-1 的记录；节点 1 是 CCO，其后是各电表。"""
     nodes = [bytes(master)] + list(meters)
     first = max(start, 1)
     sel = range(first, min(first + count, len(nodes) + 1))
@@ -229,14 +229,14 @@ def node_list(start, count, record):
         + b''.join(record(k, nodes[k - 1]) for k in sel)
 
 
-def topology(k, addr):      # 10H F21 record: address, TEI, proxy TEI, level | role << 4
+def topology(k, addr):      # 10H F21 记录：address, TEI, proxy TEI, level | role << 4
     rev = bytes(reversed(addr))
     if k == 1:
         return rev + (1).to_bytes(2, 'little') + (0).to_bytes(2, 'little') + bytes([0x40])
     return rev + k.to_bytes(2, 'little') + (1).to_bytes(2, 'little') + bytes([0x11])
 
 
-def versions(k, addr):      # 10H F112 record: address, software version
+def versions(k, addr):      # 10H F112 记录：address, software version
     return bytes(reversed(addr)) + version.to_bytes(2, 'little')
 
 
@@ -256,48 +256,48 @@ def handle_gdw(f):
     def answer(afn, fn, data, **kw):
         up(afn, fn, data, g.seq, **kw)
 
-    if key == (0x12, 2):                      # pause routing
+    if key == (0x12, 2):                      # 暂停路由
         route_on.clear()
-    elif key == (0x01, 1):                    # hardware reset: 03H F10 a moment later
+    elif key == (0x01, 1):                    # 硬件复位：稍后上报 03H F10
         threading.Timer(1.0, report_reset).start()
-    elif key == (0x01, 2):                    # parameter init: forget the meters
+    elif key == (0x01, 2):                    # 参数初始化：清空电表
         meters.clear()
-    elif key == (0x05, 1):                    # master address
+    elif key == (0x05, 1):                    # 主节点地址
         master[:] = bytes(reversed(d[:6]))
-    elif key == (0x11, 1):                    # add slave nodes: n, n x (address, protocol)
+    elif key == (0x11, 1):                    # 添加从节点：n, n x (address, protocol)
         for k in range(d[0]):
             addr = bytes(reversed(d[1 + 7 * k:7 + 7 * k]))
             if len(addr) == 6 and addr not in meters:
                 meters.append(addr)
-    elif key == (0x12, 1):                    # restart routing: confirm first, then ask
+    elif key == (0x12, 1):                    # 重启路由：先确认，再询问
         answer(0x00, 1, CONFIRM)
         route_gen += 1
         route_on.set()
         return
-    elif key in ((0x14, 1), (0x00, 1)):       # the program answers the router
+    elif key in ((0x14, 1), (0x00, 1)):       # 程序应答路由询问
         route_q.put(g)
         return
-    elif key == (0x14, 2):                    # time: no answer
+    elif key == (0x14, 2):                    # 时间：不应答
         return
-    elif key == (0x10, 21):                   # network topology
+    elif key == (0x10, 21):                   # 网络拓扑
         answer(0x10, 21, node_list(d[0] | d[1] << 8, d[2], topology))
         return
-    elif key == (0x10, 112):                  # node versions
+    elif key == (0x10, 112):                  # 节点版本
         answer(0x10, 112, node_list(d[0] | d[1] << 8, d[2], versions))
         return
-    elif key == (0x13, 1):                    # monitor a node: proto, delay, n attached(6 each), L, frame
+    elif key == (0x13, 1):                    # 监控节点：proto, delay, n attached(6 each), L, frame
         p = 3 + 6 * d[2]
         reply = answer_meter(d[p + 1:p + 1 + d[p]])
         if reply:
             answer(0x13, 1, bytes([0, 0, d[0], len(reply)]) + reply, src=reply_source(reply), dst=master)
         return
-    elif key == (0xF1, 1):                    # concurrent reading: proto, reserved, L(2), frames
+    elif key == (0xF1, 1):                    # 并发抄表：proto, reserved, L(2), frames
         reply = answer_meter(d[4:4 + (d[2] | d[3] << 8)])
         if reply:
             answer(0xF1, 1, bytes([d[0]]) + len(reply).to_bytes(2, 'little') + reply,
                    src=reply_source(reply), dst=master)
         return
-    elif key == (0x15, 1):                    # file segment: sign, attr, cmd, total(2), index(4), len(2), data
+    elif key == (0x15, 1):                    # 文件段：sign, attr, cmd, total(2), index(4), len(2), data
         if len(d) < 11:
             answer(0x15, 1, b'\xFF\xFF\xFF\xFF')
             return
@@ -307,13 +307,13 @@ def handle_gdw(f):
             version += 1
             log('   file transfer finished: version now %04X' % version)
         return
-    elif key != (0x05, 2):                    # 05H F2 (event report on/off) is confirmed below
+    elif key != (0x05, 2):                    # 05H F2（事件上报开/关）在下面确认
         log('   (no answer)')
         return
     answer(0x00, 1, CONFIRM)
 
 
-# ---------------------------------------------------------------- Southern part (south.py, optional)
+# ---------------------------------------------------------------- 南方电网部分（south.py，可选）
 try:
     import south
 except ImportError:
@@ -333,7 +333,7 @@ def dispatch(f):
         log('   not handled: %r' % e)
 
 
-# ---------------------------------------------------------------- main loop
+# ---------------------------------------------------------------- 主循环
 def main(argv):
     global _fd
     if len(argv) < 1:
@@ -343,7 +343,7 @@ def main(argv):
         if a == '--silent':
             silent.add(bytes.fromhex(next(args)))
     _fd = os.open(argv[0], os.O_RDWR | os.O_NOCTTY)
-    tty.setraw(_fd, termios.TCSANOW)          # keep bytes the program sent already
+    tty.setraw(_fd, termios.TCSANOW)          # 保留程序已发来的字节
     log('CCO stand-in on %s, silent meters: %s' % (argv[0], ' '.join(s.hex() for s in silent) or '-'))
     threading.Thread(target=router, daemon=True).start()
     buf = bytearray()

@@ -1,18 +1,17 @@
-"""Stand-in for the Southern Grid (南方电网) side of the CCO module: the local communication module
-interface of Q/CSG 1209021 as far as the program's "16标准_南网并发" test (NetTest_NDW) uses it.
-Python 3 standard library only; loaded by cco_module.py, which calls handle(frame) for every
-complete frame before its own GDW handling.
+"""替身：代替 CCO 模块的南网（南方电网）部分：Q/CSG 1209021 的本地通信模块接口，
+以程序的 "16标准_南网并发" 测试（NetTest_NDW）用到的部分为限。
+只用 Python 3 标准库；由 cco_module.py 加载，它对每个完整帧先调用 handle(frame)，
+再做自己的 GDW 处理。
 
-Frame: 68 L(2, whole frame, LE) C [source(6) destination(6)] AFN SEQ DI(4, DI0 first) data CS 16
-  C: bit7 DIR (1 up), bit6 PRM (1 initiator), bit5 address field present;
-  CS = sum of bytes from C to the end of data; DI3 is always E8 and DI1 equals AFN.
-Behaviour: confirm the commands (pause / start tasks, clear archives, clear tasks, master address,
-add meters); after a hardware reset report the running mode (03H F2) instead of a confirm; no
-answer to the time frame (06H) or to the program's confirms; run each added task (02H F1) on the
-simulated meter and report its reply with 05H F1 (task id(2), length(1), frame), address field
-with the meter as source; a silent meter gives no report.  An added task gets no confirm (the
-program, reading meters, would take a confirm for the answer to a restart and stall).  The shared network check (GDW 10H F21,
-05H F2) is answered by the GDW part from cco.meters and cco.master, which this part fills.
+帧：68 L(2, whole frame, LE) C [source(6) destination(6)] AFN SEQ DI(4, DI0 first) data CS 16
+  C：bit7 DIR（1 上行），bit6 PRM（1 启动站），bit5 有地址域；
+  CS = 从 C 到 data 末尾各字节之和；DI3 总是 E8，DI1 等于 AFN。
+行为：确认各命令（暂停 / 启动任务、清除档案、清除任务、主节点地址、添加电表）；硬件复位后
+上报运行模式（03H F2）而不是确认；不应答时间帧（06H），也不应答程序的确认；每个添加的任务
+（02H F1）都在模拟电表上执行，并用 05H F1（task id(2), length(1), frame）上报电表的应答，
+地址域以电表为源地址；静默电表不上报。添加的任务和其他命令一样，先确认再执行。
+共用的组网检查（GDW 10H F21、05H F2）由 GDW 部分根据 cco.meters 和 cco.master 应答，
+这两者由本部分填写。
 """
 import threading
 
@@ -35,12 +34,12 @@ KNOWN = {CONFIRM, DENY, RESET, CLEAR_ARCHIVES, CLEAR_TASKS, ADD_TASK, START_TASK
          RUN_MODE, SET_MASTER, ADD_METERS, TASK_DATA, TASK_STATE, TIME}
 COMMANDS = {CLEAR_ARCHIVES, CLEAR_TASKS, START_TASKS, PAUSE_TASKS, SET_MASTER, ADD_METERS}
 
-_seq = 0                    # SEQ of the frames this part starts itself
+_seq = 0                    # 本部分主动发起的帧所用的 SEQ
 
 
 def parse(f):
-    """(c, address field or b'', seq, di, data) of a Southern frame, None for anything else
-    (a GDW 1376.2 frame fails the DI3 = E8 / DI1 = AFN / known DI checks)."""
+    """南网帧的 (c, address field or b'', seq, di, data)，其他帧返回 None
+    （GDW 1376.2 帧通不过 DI3 = E8 / DI1 = AFN / 已知 DI 的检查）。"""
     if len(f) < 12 or f[0] != 0x68 or (f[1] | f[2] << 8) != len(f) or f[-1] != 0x16 \
             or sum(f[3:-2]) & 0xFF != f[-2]:
         return None
@@ -54,7 +53,7 @@ def parse(f):
 
 
 def frame(c, seq, di, data=b'', addr=b''):
-    """Build a frame; addr is the address field as it goes on the line (low bytes first)."""
+    """组帧；addr 是按线路上顺序排列的地址域（低字节在前）。"""
     body = bytes([c | (0x20 if addr else 0)]) + addr + bytes([(di >> 8) & 0xFF, seq]) \
         + di.to_bytes(4, 'little') + bytes(data)
     return b'\x68' + (len(body) + 5).to_bytes(2, 'little') + body + bytes([sum(body) & 0xFF, 0x16])
@@ -67,7 +66,7 @@ def own_seq():
 
 
 def report_run_mode(cco):
-    """03H F2 up after a reset: mode, max frame length(2), max file packet(2), upgrade wait(1),
+    """复位后上行 03H F2：mode, max frame length(2), max file packet(2), upgrade wait(1),
     master address(6), max nodes(2), node count(2), nodes per query(2), protocol date(3),
     vendor code(2), chip code(2), version date(3), version(2)."""
     data = bytes([0x02]) + (512).to_bytes(2, 'little') * 2 + bytes([30]) + bytes(reversed(cco.master)) \
@@ -77,16 +76,16 @@ def report_run_mode(cco):
 
 
 def run_task(cco, addr, data):
-    """Add-task data: id(2), mode(1), timeout(2), length(1), frame.  Report the meter's reply."""
+    """添加任务的数据：id(2), mode(1), timeout(2), length(1), frame。上报电表的应答。"""
     reply = cco.answer_meter(data[6:6 + data[5]])
     if reply:
-        back = addr[6:] + addr[:6]                  # source = meter, destination = master
+        back = addr[6:] + addr[:6]                  # 源地址 = 电表，目的地址 = 主节点
         cco.send(frame(0xC0, own_seq(), TASK_DATA, data[:2] + bytes([len(reply)]) + reply, back),
                  '05H F1 task %d' % (data[0] | data[1] << 8))
 
 
 def handle(f):
-    """Handle one complete frame; True if it is a Southern frame (handled or deliberately ignored)."""
+    """处理一个完整帧；是南网帧（已处理或有意忽略）时返回 True。"""
     p = parse(f)
     if p is None:
         return False
@@ -95,7 +94,7 @@ def handle(f):
     cco.log('   CSG %08X seq=%02X%s' % (di, seq, ' (uplink, ignored)' if c & 0x80 else ''))
     if c & 0x80:
         return True
-    if di == RESET:                                 # no confirm: the running mode comes instead
+    if di == RESET:                                 # 不确认：改为上报运行模式
         threading.Timer(0.5, report_run_mode, (cco,)).start()
     elif di in COMMANDS:
         if di == CLEAR_ARCHIVES:
@@ -109,5 +108,6 @@ def handle(f):
                     cco.meters.append(m)
         cco.send(frame(0x80, seq, CONFIRM, b'\x00\x00'), '00H F1 seq=%02X' % seq)
     elif di == ADD_TASK and addr and len(data) >= 6:
+        cco.send(frame(0x80, seq, CONFIRM, b'\x00\x00'), '00H F1 seq=%02X' % seq)
         threading.Timer(0.1, run_task, (cco, addr, data)).start()
     return True

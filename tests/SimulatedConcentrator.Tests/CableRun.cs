@@ -69,17 +69,18 @@ namespace SimulatedConcentrator.Tests
         }
 
         /// <summary>
-        /// Node 表中每个电表一行：发送、接收次数与成功率
+        /// Node 表中每个电表一行：发送、接收次数与成功率；不应答的电表 _silent 收到 0 次
         /// </summary>
-        public void AssertAllMetersRead()
+        public void AssertAllMetersRead(string _silent = null)
         {
             IXLWorksheet _node = Workbook.Worksheet("Node");
             for (int _row = 2; _row <= 4; _row++)
             {
-                Xunit.Assert.Equal("00000000000" + (_row - 1), _node.Cell(_row, 2).GetString());
+                string _address = "00000000000" + (_row - 1);
+                Xunit.Assert.Equal(_address, _node.Cell(_row, 2).GetString());
                 Xunit.Assert.True(_node.Cell(_row, 3).GetDouble() > 0);
-                Xunit.Assert.Equal(_node.Cell(_row, 3).GetDouble(), _node.Cell(_row, 4).GetDouble());
-                Xunit.Assert.Equal(1.0, _node.Cell(_row, 6).GetDouble());
+                Xunit.Assert.Equal(_address == _silent ? 0 : _node.Cell(_row, 3).GetDouble(), _node.Cell(_row, 4).GetDouble());
+                Xunit.Assert.Equal(_address == _silent ? 0 : 1.0, _node.Cell(_row, 6).GetDouble());
             }
             Xunit.Assert.Equal("统计", _node.Cell(5, 1).GetString());
         }

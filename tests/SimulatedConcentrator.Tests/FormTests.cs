@@ -75,7 +75,8 @@ namespace SimulatedConcentrator.Tests
             Assert.Equal(10, _host.Get(() => _host.Find<CheckedListBox>("netTestDataUnit_checkedListBox").CheckedItems.Count));
             Assert.Equal("加载配置文件：" + _ini, Status(_host));
 
-            // 再次启动时载入最后使用的配置文件
+            // 再次启动时载入最后使用的配置文件（从磁盘重读设置，如同新启动）
+            Properties.Settings.Default.Reload();
             FormHost _next = FormHost.Start();
             Assert.Equal("加载配置文件：" + _ini, Status(_next));
             Assert.Equal("16标准_国网并发", _next.Get(() => _next.Find<ComboBox>("netTestConcentratorType_comboBox").SelectedItem.ToString()));

@@ -1,5 +1,4 @@
 using System.Text.RegularExpressions;
-using ClosedXML.Excel;
 using Xunit;
 
 namespace SimulatedConcentrator.Tests
@@ -23,16 +22,8 @@ namespace SimulatedConcentrator.Tests
             Assert.Equal(2, Regex.Matches(_run.Log, "T1 timeout").Count);
             Assert.Contains("转换完成", _run.Log);
 
-            IXLWorksheet _node = _run.Workbook.Worksheet("Node");
-            foreach (int _row in new[] { 2, 4 })
-            {
-                Assert.Equal(2.0, _node.Cell(_row, 4).GetDouble());
-                Assert.Equal(1.0, _node.Cell(_row, 6).GetDouble());
-            }
-            Assert.Equal("000000000002", _node.Cell(3, 2).GetString());
-            Assert.Equal(2.0, _node.Cell(3, 3).GetDouble());
-            Assert.Equal(0.0, _node.Cell(3, 4).GetDouble());
-            Assert.Equal(0.0, _node.Cell(3, 6).GetDouble());
+            Assert.Equal(2.0, _run.Workbook.Worksheet("Node").Cell(3, 3).GetDouble());
+            _run.AssertAllMetersRead("000000000002");
         }
 
         #endregion

@@ -21,6 +21,7 @@ namespace SimulatedConcentrator
             spConnect.Open(_sp); 
             loopControl.Add(NetTestState.ReadMeter, ReadMeterFunction);
             loopControl.Add(NetTestState.ClearTask, ClearTaskFunction);
+            loopControl.Add(NetTestState.ReStart, StartTaskFunction);
         }
 
         protected override byte[] CreatSendData(NetTestState _nts, byte[] _data = null)
@@ -229,14 +230,28 @@ namespace SimulatedConcentrator
 
                 }
             }
-            else if (new Entity3762(_data) is Entity3762 g && g.IsRightPacket && g.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN10H_F21)
-            {//公共入网检查用国网 10H F21，其回复按国网帧交给 Handle10HF21
-                Handle10HF21(g);
+            else
+            {
+                //公共入网检查用国网 10H F21，其回复按国网帧交给 Handle10HF21
+                Entity3762 _e3762 = new Entity3762(_data);
+                if (_e3762.IsRightPacket && _e3762.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN10H_F21)
+                {
+                    Handle10HF21(_e3762);
+                }
             }
 
         }
 
       
+
+        /// <summary>
+        /// 添加任务得到确认后启动任务（02H F8），其确认使状态回到抄表
+        /// </summary>
+        protected int StartTaskFunction()
+        {
+            Send(CreatSendData(NetTestState.ReStart), interval_5s, "Start Task", ShowAndSave.Option.SaveAndSave);
+            return 0;
+        }
 
         protected override int CheckNetFunction()
         {
