@@ -4,7 +4,7 @@
 # 拼进报告路径，所以端口名中不能含 '/'），另一端（.cco）接 CCO 模块替身
 # （stubs/cco/cco_module.py）。ptyshim.so（LD_PRELOAD）让 Mono 的 SerialPort
 # 能打开 pty。程序在工作文件夹中运行；程序退出时，socat 和替身
-# 随之停止。
+# 随之停止。程序的 PATH 以 stubs/explorer 开头（资源管理器替身）。
 #
 #   stubs/cable/start.sh <working folder> [program args...]
 #   CCO_ARGS="--silent 000000000002" stubs/cable/start.sh /tmp/wf true /tmp/wf/test.ini
@@ -50,7 +50,7 @@ pids+=($!)
 # 等替身占住它那一端后才启动程序（在此之前发出的字节可能丢失）
 for _ in $(seq 50); do grep -q "CCO stand-in on" "$ccolog" 2>/dev/null && break; sleep 0.1; done
 
-run=(env LD_PRELOAD="$shim" mono "$program" "$@")
+run=(env PATH="$repo/stubs/explorer:$PATH" LD_PRELOAD="$shim" mono "$program" "$@")
 [ -n "${DISPLAY:-}" ] || run=(xvfb-run -a "${run[@]}")
 cd "$wf"
 status=0
