@@ -29,7 +29,7 @@ namespace BLL
         /// 创建 Excel 文件（首次建 sheet 时写到磁盘）
         /// </summary>
         /// <param name="_path">文件路径</param>
-        /// <param name="_isCover">true：删除同名旧文件</param>
+        /// <param name="_isCover">true：删除同名旧文件；false：同名文件已存在时打开它</param>
         public void CreatExcel(string _path, bool _isCover)
         {
             lock (excelLock)
@@ -39,7 +39,7 @@ namespace BLL
                     File.Delete(_path);
                 }
                 filePath = _path;
-                workbook = new XLWorkbook();
+                workbook = File.Exists(_path) ? new XLWorkbook(_path) : new XLWorkbook();
             }
         }
 

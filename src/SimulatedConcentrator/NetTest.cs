@@ -915,6 +915,7 @@ namespace SimulatedConcentrator
             if (timeout)
             {
                 meterNumCount -= addMeterLast;
+                addMeterLast = 0;
             }
             else
             {
@@ -945,8 +946,8 @@ namespace SimulatedConcentrator
 
                 for (int i = 0; i < _loopNum; i++)
                 {
-                    //初始化抄表地址，是首轮抄表时才会创建新的存储空间
-                    if (isFirstRound)
+                    //初始化抄表地址，是首轮抄表时才会创建新的存储空间（超时重发的一批已创建）
+                    if (isFirstRound && !timeout)
                     {
                         _temp = new MeterOfConcentrator(meterArray[meterNumCount], meterNumCount + 1, isPrime, primeNum);
                         MeterOfConcentrator.meterList.Add(_temp);
@@ -1587,8 +1588,8 @@ namespace SimulatedConcentrator
                 if (_row > 2)
                 {
                     _wksNode.Cells[_row, 1] = "统计";
-                    _wksNode.Cells[_row, 6] = "=AVERAGE(F3:F" + (_row - 2).ToString() + ")";
-                    _wksNode.Cells[_row, 7] = "=AVERAGE(G3:G" + (_row - 2).ToString() + ")";
+                    _wksNode.Cells[_row, 6] = "=AVERAGE(F2:F" + (_row - 1).ToString() + ")";
+                    _wksNode.Cells[_row, 7] = "=AVERAGE(G2:G" + (_row - 1).ToString() + ")";
                     _wksNode.Cells[_row, 10] = "=AVERAGE(J2:J" + (_row - 1).ToString() + ")";
                 }
 

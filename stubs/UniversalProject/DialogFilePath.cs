@@ -19,10 +19,8 @@ namespace UniversalProject
         /// </summary>
         public enum ExtensionType
         {
-            /// <summary>配置文件 *.txt / *.ini</summary>
+            /// <summary>配置文件、表地址文件 *.txt / *.ini</summary>
             TXT,
-            /// <summary>本程序用来选表地址文件（.txt），故过滤为所有文件</summary>
-            EXE,
             /// <summary>升级文件 *.bin</summary>
             BIN
         }
@@ -71,7 +69,7 @@ namespace UniversalProject
                 switch (_type)
                 {
                     case ExtensionType.TXT:
-                        _dialog.Filter = "配置文件(*.txt;*.ini)|*.txt;*.ini|所有文件(*.*)|*.*";
+                        _dialog.Filter = "文本文件(*.txt;*.ini)|*.txt;*.ini|所有文件(*.*)|*.*";
                         _dialog.DefaultExt = "txt";
                         break;
                     case ExtensionType.BIN:

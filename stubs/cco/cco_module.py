@@ -6,9 +6,9 @@
 （socat 建立的 pty，见 stubs/cable/start.sh）的自己一端，从字节流中切出 Q/GDW 1376.2 帧，
 并像模块那样应答（GDW 部分；南方电网部分在 south.py 中）。
 
-    python3 stubs/cco/cco_module.py <device> [--silent <12-digit meter address>]...
+    python3 stubs/cco/cco_module.py <device> [--silent <12-digit meter address>]... [--drop-add <n>]
 
-用 --silent 指定的电表从不应答。收发的每一帧都记录到 stderr
+用 --silent 指定的电表从不应答；--drop-add 使模块对最先的 n 帧添加从节点（11H F1）不应答（忙）。收发的每一帧都记录到 stderr
 （"<<" 程序 -> 模块，">>" 模块 -> 程序）。
 
 供 south.py 使用的模块接口：send(frame)、meters、master、answer_meter(frames)、checksum(bs)。
@@ -30,6 +30,7 @@ sys.dont_write_bytecode = True                                # 工作树中不�
 master = bytearray(6)   # 主节点（集中器）地址，显示顺序（"000000000001" -> 00 .. 01）
 meters = []             # 已添加的电表：6 字节显示顺序地址，按添加先后排列
 silent = set()          # 从不应答的电表（显示顺序）
+drop_add = 0            # 还要不应答的添加从节点帧数
 version = 0x0100        # 10H F112 上报的软件版本；每完成一次文件传输 +1
 
 METER_DATA = bytes([0x12, 0x34, 0x56, 0x78])   # 每块电表应答读数据时给出的 4 个数据字节
@@ -245,7 +246,7 @@ def report_reset():
 
 
 def handle_gdw(f):
-    global _mode, route_gen, version
+    global _mode, route_gen, version, drop_add
     g = Gdw(f)
     log('   GDW %02XH F%d seq=%02X%s' % (g.afn, g.fn, g.seq, ' (uplink, ignored)' if g.up else ''))
     if g.up:
@@ -264,6 +265,9 @@ def handle_gdw(f):
         meters.clear()
     elif key == (0x05, 1):                    # 主节点地址
         master[:] = bytes(reversed(d[:6]))
+    elif key == (0x11, 1) and drop_add > 0:   # 忙：不应答
+        drop_add -= 1
+        return
     elif key == (0x11, 1):                    # 添加从节点：n, n x (address, protocol)
         for k in range(d[0]):
             addr = bytes(reversed(d[1 + 7 * k:7 + 7 * k]))
@@ -335,13 +339,15 @@ def dispatch(f):
 
 # ---------------------------------------------------------------- 主循环
 def main(argv):
-    global _fd
+    global _fd, drop_add
     if len(argv) < 1:
         sys.exit(__doc__)
     args = iter(argv[1:])
     for a in args:
         if a == '--silent':
             silent.add(bytes.fromhex(next(args)))
+        elif a == '--drop-add':
+            drop_add = int(next(args))
     _fd = os.open(argv[0], os.O_RDWR | os.O_NOCTTY)
     tty.setraw(_fd, termios.TCSANOW)          # 保留程序已发来的字节
     log('CCO stand-in on %s, silent meters: %s' % (argv[0], ' '.join(s.hex() for s in silent) or '-'))

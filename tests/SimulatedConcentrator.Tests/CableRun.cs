@@ -83,6 +83,7 @@ namespace SimulatedConcentrator.Tests
                 Xunit.Assert.Equal(_address == _silent ? 0 : 1.0, _node.Cell(_row, 6).GetDouble());
             }
             Xunit.Assert.Equal("统计", _node.Cell(5, 1).GetString());
+            Xunit.Assert.Equal("AVERAGE(F2:F4)", _node.Cell(5, 6).FormulaA1);
         }
     }
 }

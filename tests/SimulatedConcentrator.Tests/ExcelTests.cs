@@ -49,6 +49,13 @@ namespace SimulatedConcentrator.Tests
             //关闭后定时器迟到的写入不动作
             _excel.insertRowToExcelSheet("Node", title, new[] { "3", "", "", "", "" }, false);
             Assert.Equal(3, new XLWorkbook(path).Worksheet("Node").LastRowUsed().RowNumber());
+
+            //不覆盖时打开已有文件，续写其中的 sheet
+            _excel.CreatExcel(path, false);
+            _excel.insertRowToExcelSheet("Node", title, new[] { "3", "000000000003", "_", "_", "_" }, false);
+            _excel.ConnectionClose();
+            Assert.Equal("000000000002", new XLWorkbook(path).Worksheet("Node").Cell(3, 2).GetString());
+            Assert.Equal(4, new XLWorkbook(path).Worksheet("Node").LastRowUsed().RowNumber());
         }
     }
 }

@@ -114,6 +114,14 @@ namespace SimulatedConcentrator.Tests
 
             Assert.True(FormHost.WaitFor(() => _host.Get(() => _host.Find<Button>("netTestStart_button").Enabled), 5000));
             Assert.Equal("COM1", _host.Get(() => ((UniversalForm.SerialPortSet)_dialog).portSet.port.PortName));
+
+            // 没有表地址时开始测试：提示后开始按钮仍可用
+            _host.Do(() => _host.Find<CheckedListBox>("netTestMeterAddress_checkedListBox").Items.Clear());
+            _host.Click("netTestStart_button", true);
+            Form _message = null;
+            Assert.True(FormHost.WaitFor(() => (_message = _host.Get(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"))) != null, 10000));
+            _host.Do(_message.Close);
+            Assert.True(FormHost.WaitFor(() => _host.Get(() => _host.Find<Button>("netTestStart_button").Enabled), 5000));
         }
 
         [Fact]

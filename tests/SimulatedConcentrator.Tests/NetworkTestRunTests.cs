@@ -26,5 +26,18 @@ namespace SimulatedConcentrator.Tests
             Assert.Equal("统计", _round.Cell(3, 1).GetString());
             Assert.Equal(2, System.IO.Directory.GetFiles(_run.ReportDirectory).Count(f => f.EndsWith(".ini") || f.EndsWith("_addr.txt")));
         }
+
+        /// <summary>
+        /// 模块两次不应答添加从节点（各等 5 s）：同一批地址重发，每表仍只有一行
+        /// </summary>
+        [Fact]
+        public void GdwConcurrentResendsAddressBatchAfterTimeouts()
+        {
+            CableRun _run = CableRun.Start(1, "", "--drop-add 2");
+
+            Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(_run.Log, "Add 3 address").Count);
+            Assert.Contains("sta had associated: 3", _run.Log);
+            _run.AssertAllMetersRead();
+        }
     }
 }

@@ -1786,7 +1786,7 @@ namespace SimulatedConcentrator
 
         private void netTestloadAddress_button_Click(object sender, EventArgs e)
         {
-            netTestMeterAddressFilePath = UniversalProject.DialogFilePath.ReturnOpenPath(UniversalProject.DialogFilePath.ExtensionType.EXE, netTestMeterAddressFilePath, true);
+            netTestMeterAddressFilePath = UniversalProject.DialogFilePath.ReturnOpenPath(UniversalProject.DialogFilePath.ExtensionType.TXT, netTestMeterAddressFilePath, true);
 
             netTestLoadMeterAddress(netTestMeterAddressFilePath);
         }
@@ -1821,11 +1821,13 @@ namespace SimulatedConcentrator
                     if (netTestMeterAddress_checkedListBox.CheckedItems.Count<1)
                     {
                         MessageBox.Show("需要载入表地址");
+                        netTestStart_button.Enabled = true;
                         return;
                     }
                     if (netTestDataUnit_checkedListBox.CheckedItems.Count < 1)
                     {
                         MessageBox.Show("至少选择一个数据单元");
+                        netTestStart_button.Enabled = true;
                         return;
                     }
 
@@ -1836,6 +1838,7 @@ namespace SimulatedConcentrator
 
                     if (!CreatPathFunction())
                     {
+                        netTestStart_button.Enabled = true;
                         return;
                     }
 
@@ -1903,9 +1906,9 @@ namespace SimulatedConcentrator
                 else
                 {
                     bool flag = netTestClass.Stop(false);
-                    netTestClass = null;
                     if (flag)
                     {
+                        netTestClass = null;
                         netTestStart_button.Text = "开始测试";
                         this.netTestBasicSettings_groupBox.Enabled = true;
                     }

@@ -205,6 +205,7 @@ namespace SimulatedConcentrator
                             ++succeed;
                             break;
                         case ExecResult.ResultType.Null:
+                        case ExecResult.ResultType.Waiting:
                             {
                                 //nothing to do
                             }
@@ -562,6 +563,11 @@ namespace SimulatedConcentrator
             {
                 row.Cells[2].Style.ForeColor = Color.Red;
                 row.Cells[2].Style.SelectionForeColor = Color.Red;
+            }
+            else
+            {
+                row.Cells[2].Style.ForeColor = Color.Empty;
+                row.Cells[2].Style.SelectionForeColor = Color.Empty;
             }
         }
 

@@ -411,6 +411,7 @@ namespace SimulatedConcentrator
             if (timeout)
             {
                 meterNumCount -= addMeterLast;
+                addMeterLast = 0;
             }
             else
             {
@@ -461,7 +462,7 @@ namespace SimulatedConcentrator
                     }
                     for (int i = 0; i < num; i++)
                     {
-                        if (isFirstRound)
+                        if (isFirstRound && !timeout)
                         {
                             MeterIAP mIap = new MeterIAP(meterArray[meterNumCount],meterNumCount+1);
                             
