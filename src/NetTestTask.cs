@@ -215,7 +215,7 @@ namespace SimulatedConcentrator
                 sequenceNumInit, false, 0, 0, true, false, false, 0, 0, false, 0);
             sequenceNum = iArea.SequenceNum;
             Model.Entity3762.AddressArea aArea = new Model.Entity3762.AddressArea(hostAddress, meter.Address, null);
-            Model.Entity3762.ApplicationArea apArea = new Model.Entity3762.ApplicationArea(Model.Entity3762.ApplicationArea.AFNType.DataTrans, sendData, Model.Entity3762.ApplicationArea.StandardYear.Y2005, Model.Entity3762.ApplicationArea.ProtocolType.CJT188, false);
+            Model.Entity3762.ApplicationArea apArea = new Model.Entity3762.ApplicationArea(Model.Entity3762.ApplicationArea.AFNType.AFNF1H_F1, sendData, Model.Entity3762.ApplicationArea.StandardYear.Y2005, Model.Entity3762.ApplicationArea.ProtocolType.CJT188, false);
             Model.Entity3762 master = new Model.Entity3762(iArea, apArea, aArea, cArea, 0);
             return master.Data;
         }
@@ -246,7 +246,7 @@ namespace SimulatedConcentrator
                 sequenceNumInit, false, 0, 0, true, false, false, 0, 0, false, 0);
             sequenceNum = iArea.SequenceNum;
             Model.Entity3762.AddressArea aArea = new Model.Entity3762.AddressArea(hostAddress, meter.Address, null);
-            Model.Entity3762.ApplicationArea apArea = new Model.Entity3762.ApplicationArea(Model.Entity3762.ApplicationArea.AFNType.UpAct, sendData, Model.Entity3762.ApplicationArea.StandardYear.Y2005, Model.Entity3762.ApplicationArea.ProtocolType.CJT188, false);
+            Model.Entity3762.ApplicationArea apArea = new Model.Entity3762.ApplicationArea(Model.Entity3762.ApplicationArea.AFNType.AFN13H_F1, sendData, Model.Entity3762.ApplicationArea.StandardYear.Y2005, Model.Entity3762.ApplicationArea.ProtocolType.CJT188, false);
             Model.Entity3762 master = new Model.Entity3762(iArea, apArea, aArea, cArea, 0);
             return master.Data;
         }

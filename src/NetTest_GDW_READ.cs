@@ -41,7 +41,7 @@ namespace SimulatedConcentrator
                     string diType = e3762_receive.appArea.Type.ToString();
                     switch (e3762_receive.appArea.Type)
                     {
-                        case Model.Entity3762.ApplicationArea.AFNType.ConfirmOrDeny:
+                        case Model.Entity3762.ApplicationArea.AFNType.AFN00H_F1:
                             timeout = false;
                             string stateString = netTestState.ToString();
                             recordLog.ShowSave(_data, stateString + receiveCount, ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
@@ -74,7 +74,7 @@ namespace SimulatedConcentrator
                                 ControlTimerStart((int)1);//查询间隔再缩小，但应对集中器掉电情况，启动后，第一帧不能马上发送
                             }
                             break;
-                        case Model.Entity3762.ApplicationArea.AFNType.DataConfirm:
+                        case Model.Entity3762.ApplicationArea.AFNType.AFN00H_F2:
                             string sTemp = string.Empty;
                             switch (e3762_receive.appArea.DataUnit[0])
                             {
@@ -105,25 +105,25 @@ namespace SimulatedConcentrator
                             }
                             recordLog.ShowSave(_data, diType + sTemp, ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
                             break;
-                        case Model.Entity3762.ApplicationArea.AFNType.TimerConfirmDeny:
+                        case Model.Entity3762.ApplicationArea.AFNType.AFN14H_F2:
                             recordLog.ShowSave(_data, diType + " Timer", ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
                             Model.Entity3762.InfoArea iArea = new Model.Entity3762.InfoAreaDown(
                                 false, seq, false, 0, 0, false, false, false, 0, 0, false, 0);
                             Model.Entity3762.ApplicationArea apArea = new Model.Entity3762.ApplicationArea(
-                                Model.Entity3762.ApplicationArea.AFNType.TimerConfirmDeny,
+                                Model.Entity3762.ApplicationArea.AFNType.AFN14H_F2,
                                 null, Model.Entity3762.ApplicationArea.StandardYear.Y2005,
                                 Model.Entity3762.ApplicationArea.ProtocolType.CJT188, false);
                             Model.Entity3762 e3762_tmrCnfDny = new Model.Entity3762(iArea, apArea, null,
                                 new Model.Entity3762.ControlArea(Model.Entity3762.ControlArea.ControlAreaType.Reply, Model.Entity3762.ControlArea.CommunicationMode.Routing), 0);
                             Send(e3762_tmrCnfDny.Data, 0, diType + "r_Timer", ShowAndSave.Option.TimeAndBytes);
                             break;
-                        case Model.Entity3762.ApplicationArea.AFNType.TimerReqEvent:
+                        case Model.Entity3762.ApplicationArea.AFNType.AFN14H_F1:
                             recordLog.ShowSave(_data, diType + " Req", ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
                             break;
-                        case Model.Entity3762.ApplicationArea.AFNType.TimerRepEvent:
+                        case Model.Entity3762.ApplicationArea.AFNType.AFN06H_F2:
                             recordLog.ShowSave(_data, diType + " Rep", ShowAndSave.Option.TimeAndText, dtTemp.Ticks);
                             break;
-                        case Model.Entity3762.ApplicationArea.AFNType.LinkTestConfirm:
+                        case Model.Entity3762.ApplicationArea.AFNType.AFN03H_F10:
                             recordLog.ShowSave(_data, diType, ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
                             if (netTestState == NetTestState.Wait_03H_F10)
                             {
@@ -134,12 +134,12 @@ namespace SimulatedConcentrator
                                 iArea = new Model.Entity3762.InfoAreaDown(false, 256,
                                     false, 0, 0, true, false, false, 0, 0, false, 0);
                                 Model.Entity3762.ControlArea cArea = new Model.Entity3762.ControlArea(Model.Entity3762.ControlArea.ControlAreaType.Requset, Model.Entity3762.ControlArea.CommunicationMode.Routing);
-                                apArea = new Model.Entity3762.ApplicationArea(Model.Entity3762.ApplicationArea.AFNType.AddMeter, hostAddress, Model.Entity3762.ApplicationArea.StandardYear.Y2005, Model.Entity3762.ApplicationArea.ProtocolType.CJT188, false);
+                                apArea = new Model.Entity3762.ApplicationArea(Model.Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddress, Model.Entity3762.ApplicationArea.StandardYear.Y2005, Model.Entity3762.ApplicationArea.ProtocolType.CJT188, false);
                                 Model.Entity3762 master = new Model.Entity3762(iArea, apArea, null, cArea, 0);
                                 Send(master.Data, 0, master.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.TimeAndBytes);
                             }
                             break;
-                        case Model.Entity3762.ApplicationArea.AFNType.Report:
+                        case Model.Entity3762.ApplicationArea.AFNType.AFN06H_F5:
                             roundStatistic.CounterEvent(null);
                             recordLog.ShowSave(_data, diType + "_" + seqString, ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
                             Model.Entity645.ControlArea cArea645 = new Model.Entity645.ControlArea(Model.Entity645.ControlArea.FunctionCode.SendData, false, false, false);
@@ -156,7 +156,7 @@ namespace SimulatedConcentrator
                             }
                             Send(CreatSendData(NetTestState.Confirm, new byte[] { seq }), 0, "_cnf Evnt", ShowAndSave.Option.TimeAndBytes);
                             Model.Entity645 e645Erase = new Model.Entity645(cArea645, dArea645, addr645, 0, false);
-                            Model.Entity3762.ApplicationArea apArea2 = new Model.Entity3762.ApplicationArea(Model.Entity3762.ApplicationArea.AFNType.UpAct,
+                            Model.Entity3762.ApplicationArea apArea2 = new Model.Entity3762.ApplicationArea(Model.Entity3762.ApplicationArea.AFNType.AFN13H_F1,
                                 e645Erase.Data, Model.Entity3762.ApplicationArea.StandardYear.Y2005,
                                 Model.Entity3762.ApplicationArea.ProtocolType.CJT188, false);
                             Model.Entity3762.AddressArea aArea = new Model.Entity3762.AddressArea(hostAddress, addr645, null);
@@ -164,10 +164,10 @@ namespace SimulatedConcentrator
                             Model.Entity3762 master1 = new Model.Entity3762(iArea, apArea2, aArea, null, 0);
                             Send(master1.Data, 0, master1.appArea.Type.ToString() + "_clr Evnt", ShowAndSave.Option.TimeAndBytes);
                             break;
-                        case Model.Entity3762.ApplicationArea.AFNType.UpAct:
+                        case Model.Entity3762.ApplicationArea.AFNType.AFN13H_F1:
                             HandleReceive(_data, e3762_receive, dtTemp, diType);
                             break;
-                        case Model.Entity3762.ApplicationArea.AFNType.RouteQuery:
+                        case Model.Entity3762.ApplicationArea.AFNType.AFN10H_F21:
                             recordLog.ShowSave(_data, diType + "_" + seqString, ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
                             Handle10HF21(e3762_receive);
                             break;

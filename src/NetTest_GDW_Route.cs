@@ -71,7 +71,7 @@ namespace SimulatedConcentrator
           switch (e3762.appArea.Type)
           {
             #region 应答帧。
-            case Entity3762.ApplicationArea.AFNType.F1H:
+            case Entity3762.ApplicationArea.AFNType.AFN00H_F1:
               timeout = false;
               string strState = netTestState.ToString();
               recordLog.ShowSave(_data, strState + receiveCount, ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
@@ -98,7 +98,7 @@ namespace SimulatedConcentrator
               break;
             #endregion
             #region 否认帧。
-            case Entity3762.ApplicationArea.AFNType.F2H:
+            case Entity3762.ApplicationArea.AFNType.AFN00H_F2:
               string strForNAC = string.Empty;
               switch (e3762.appArea.DataUnit[0])
               {
@@ -128,16 +128,16 @@ namespace SimulatedConcentrator
               break;
             #endregion
             #region Timer
-            case Entity3762.ApplicationArea.AFNType.Timer:
+            case Entity3762.ApplicationArea.AFNType.AFN14H_F2:
               recordLog.ShowSave(_data, str + " Timer", ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
               Entity3762.InfoAreaDown infoAreaTimer = new Entity3762.InfoAreaDown(false, seqNum, false, 0, 0, false, false, false, 0, 0, false, 0);
-              Entity3762.ApplicationArea appAreaTimer = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.Timer, null, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
+              Entity3762.ApplicationArea appAreaTimer = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F2, null, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
               Entity3762 m_e3762Timer = new Entity3762(infoAreaTimer, appAreaTimer, null, new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Down, Entity3762.ControlArea.CommunicationMode.Module), 0);
               Send(m_e3762Timer.Data, 0, str + "r_Timer", ShowAndSave.Option.SEND, 0);
               break;
             #endregion
             #region 路由请求 14H_F1。
-            case Entity3762.ApplicationArea.AFNType.A14H:
+            case Entity3762.ApplicationArea.AFNType.AFN14H_F1:
               if (netTestState == NetTestState.Route_Rx || netTestState == NetTestState.Route_Tx)
               {
                 recordLog.ShowSave(_data, str + " Req", ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
@@ -151,7 +151,7 @@ namespace SimulatedConcentrator
               break;
             #endregion
             #region 路由回复 14H_F9。
-            case Entity3762.ApplicationArea.AFNType.A14H_REP:
+            case Entity3762.ApplicationArea.AFNType.AFN06H_F2:
               if (netTestState == NetTestState.Route_Tx)
               {
                 recordLog.ShowSave(_data, str + " Rep", ShowAndSave.Option.INFO_E, dtTemp_Start.Ticks, false);//记录收到的数据。
@@ -164,7 +164,7 @@ namespace SimulatedConcentrator
               break;
             #endregion
             #region 复位。
-            case Entity3762.ApplicationArea.AFNType.F5H_A_F1:
+            case Entity3762.ApplicationArea.AFNType.AFN03H_F10:
               recordLog.ShowSave(_data, str, ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
 
               if (netTestState == NetTestState.Wait_03H_F10)
@@ -175,14 +175,14 @@ namespace SimulatedConcentrator
               {
                 Entity3762.InfoAreaDown infoArea = new Entity3762.InfoAreaDown(false, 256, false, 0, 0, true, false, false, 0, 0, false, 0);
                 Entity3762.ControlArea control = new Entity3762.ControlArea(0x00, Entity3762.ControlArea.CommunicationMode.Module);
-                Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.F5H, hostAddress, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
+                Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddress, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
                 Entity3762 m_e3762F5H = new Entity3762(infoArea, appArea, null, control, 0);
                 Send(m_e3762F5H.Data, 0, m_e3762F5H.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.SEND, 0);
               }
               break;
             #endregion
             #region 事件清除。重要事件
-            case Entity3762.ApplicationArea.AFNType.A13H:
+            case Entity3762.ApplicationArea.AFNType.AFN06H_F5:
               roundStatistic.CounterEvent();
               recordLog.ShowSave(_data, (str + "_" + strSeqNum), ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
 
@@ -202,7 +202,7 @@ namespace SimulatedConcentrator
 
               Entity645 entity645 = new Entity645(control645, dataArea645, meterAddr, 0);
 
-              Entity3762.ApplicationArea appAreaEvent = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.F13H, entity645.Data, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
+              Entity3762.ApplicationArea appAreaEvent = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN13H_F1, entity645.Data, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
               Entity3762.AddressArea addArea = new Entity3762.AddressArea(hostAddress, meterAddr, null);
               Entity3762.InfoAreaDown infoAreaEvent = new Entity3762.InfoAreaDown(true, 256, false, 0, 0, true, false, false, 0, 0, false, 0);
               Entity3762 m_e3762F13H = new Entity3762(infoAreaEvent, appAreaEvent, addArea, null, 0);
@@ -210,12 +210,12 @@ namespace SimulatedConcentrator
               break;
             #endregion
             #region 计量电能表事件数据(重要事件)确认帧。
-            case Entity3762.ApplicationArea.AFNType.F13H:
+            case Entity3762.ApplicationArea.AFNType.AFN13H_F1:
               recordLog.ShowSave(_data, (str + "_" + strSeqNum), ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
               break;
             #endregion
             #region 上行主动上报和应答帧。
-            case Entity3762.ApplicationArea.AFNType.AF8H:
+            case Entity3762.ApplicationArea.AFNType.AFN10H_F21:
               recordLog.ShowSave(_data, (str + "_" + strSeqNum), ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
               Handle10HF21(e3762);
               break;
@@ -270,7 +270,7 @@ namespace SimulatedConcentrator
 
             Entity3762.ControlArea control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Down, Entity3762.ControlArea.CommunicationMode.Module);
             Entity3762.InfoAreaDown infoArea = new Entity3762.InfoAreaDown(true, (int)_e3762.infoArea.SequenceNum, false, 0, 0, false, false, false, 0, 0, false, 0);
-            Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.A14H, listData.ToArray(), Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
+            Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F1, listData.ToArray(), Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
             Entity3762.AddressArea addArea = new Entity3762.AddressArea(hostAddress, meter.Address, null);
             Entity3762 m_e3762A14H_Dn = new Entity3762(infoArea, appArea, addArea, control, 0);
             Send(m_e3762A14H_Dn.Data, 0, " Rsp", ShowAndSave.Option.INFO_S, 0);//发送时，记录发送的数据。
@@ -363,7 +363,7 @@ namespace SimulatedConcentrator
         case NetTestState.Route_Tx:
           control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Down, Entity3762.ControlArea.CommunicationMode.Module);
           infoArea = new Entity3762.InfoAreaDown(false, _data[0], false, 0, 0, false, false, false, 0, 0, false, 0);
-          appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.A14H, new byte[] { 0x01, 0x00, 0, 0 }, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
+          appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F1, new byte[] { 0x01, 0x00, 0, 0 }, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
           break;
         default:
           return base.CreatSendData(_nts, _data);

@@ -67,7 +67,7 @@ namespace SimulatedConcentrator
                     String str_type = e3762_receive.appArea.Type.ToString();
 
                     // 解析 登录，心跳，交采主动上服务 帧
-                    if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType._3762_00_02_01)
+                    if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN00H_F1)
                     {
                         // 登录，心跳 帧 停止 超时 重启 计时器
                         timeout = false;
@@ -105,7 +105,7 @@ namespace SimulatedConcentrator
                         else
                             ControlTimerStart(1);
                     }
-                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType._3762_02_00_01)
+                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN00H_F2)
                     {
                         // 报文确认 否认
                         String str_rcv = "";
@@ -151,7 +151,7 @@ namespace SimulatedConcentrator
                         recordLog.ShowSave(_data, str_type + str_rcv,
                             ShowAndSave.Option.Hide, dt.Ticks);
                     }
-                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType._33_81_01_01)
+                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN14H_F2)
                     {
                         // 定时上报
                         recordLog.ShowSave(_data, str_type + " Timer",
@@ -159,7 +159,7 @@ namespace SimulatedConcentrator
 
                         Entity3762.InfoAreaDown infoarea = new Entity3762.InfoAreaDown(false, ara_num, false, 0x00, 0x00, false, false, false, 0x00, 0x00, false, 0);
                         Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(
-                            Entity3762.ApplicationArea.AFNType._33_81_01_01, null);
+                            Entity3762.ApplicationArea.AFNType.AFN14H_F2, null);
 
                         Entity3762 e3762_send = new Entity3762(infoarea, appArea, null,
                             new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType._3762_UP, Entity3762.ControlArea.CommunicationMode._3761_06));
@@ -167,13 +167,13 @@ namespace SimulatedConcentrator
                         // 回复报文
                         Send(e3762_send.Data, 0, str_type + "r_Timer", ShowAndSave.Option.ShowSend, 0);
                     }
-                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType._3762_02_F1_02_F1)   // 请求7类2级任务数据
+                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFNF1H_F1)   // 请求7类2级任务数据
                     {
                         // 交采装置及转发电能表主动上传
                         F1_F1_Func(_data, e3762_receive, dt, str_type);
                         return;
                     }
-                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType._3762_00_00_03_01)
+                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN03H_F10)
                     {
                         // 总线自动扫描 
                         recordLog.ShowSave(_data, str_type, ShowAndSave.Option.Hide, dt.Ticks);
@@ -189,13 +189,13 @@ namespace SimulatedConcentrator
                             Entity3762.ControlArea controlArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType._3762_DOWN,
                                 Entity3762.ControlArea.CommunicationMode._3761_06);
                             Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(
-                                Entity3762.ApplicationArea.AFNType._CCO_Reset, hostAddress);
+                                Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddress);
 
                             Entity3762 e3762_send = new Entity3762(infoarea, appArea, null, controlArea);
                             Send(e3762_send.Data, 0, e3762_send.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.ShowSend, 0);
                         }
                     }
-                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType._3762_02_F1_04_04)
+                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN06H_F5)
                     {
                         // 发送 02_F1_04_04 提示
                         roundStatistic.CounterEvent(null);
@@ -229,7 +229,7 @@ namespace SimulatedConcentrator
 
                         Entity3762.InfoAreaDown infoarea = new Entity3762.InfoAreaDown(false, ara_num, false, 0x00, 0x00, false, false, false, 0x00, 0x00, false, 0);
                         Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(
-                            Entity3762.ApplicationArea.AFNType._CCO_Repsonse);
+                            Entity3762.ApplicationArea.AFNType.AFN00H_F1);
 
                         Entity3762 e3762_send = new Entity3762(infoarea, appArea, null, controlArea);
 
@@ -245,7 +245,7 @@ namespace SimulatedConcentrator
                         Entity645 e645 = new Entity645(controlArea_645, dataArea_645, add, 0x00, false);
 
                         appArea = new Entity3762.ApplicationArea(
-                            Entity3762.ApplicationArea.AFNType._584F3C_TransparentTransmission, e645.Data);
+                            Entity3762.ApplicationArea.AFNType.AFN13H_F1, e645.Data);
 
                         Entity3762.AddressArea addressArea = new Entity3762.AddressArea(hostAddress, add);
 
@@ -256,13 +256,13 @@ namespace SimulatedConcentrator
                         // 清除上报事件
                         Send(e3762_send.Data, 0, e3762_send.appArea.Type.ToString() + "_clr Evnt", ShowAndSave.Option.ShowSend, 0);
                     }
-                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType._3762_F1_00_12_01_00)
+                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN14H_F3)
                     {
                         // 请求电能
                         recordLog.ShowSave(_data, str_type + "_" + str_num,
                             ShowAndSave.Option.Hide, dt.Ticks);
                     }
-                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType._3762_02_00_04_02)
+                    else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN10H_F21)
                     {
                         // 最大需量清零时，抄读表计最大需量示值数据上行报文
                         recordLog.ShowSave(_data, str_type + "_" + str_num,

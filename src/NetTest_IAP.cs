@@ -102,7 +102,7 @@ namespace SimulatedConcentrator
 
                     switch (e.appArea.Type)
                     {
-                        case Entity3762.ApplicationArea.AFNType.CONFIRM: 
+                        case Entity3762.ApplicationArea.AFNType.AFN00H_F1: 
                             {
                                 timeout = false; 
                                 
@@ -136,7 +136,7 @@ namespace SimulatedConcentrator
                                 }
                             }
                             break;
-                        case Entity3762.ApplicationArea.AFNType.DENY: 
+                        case Entity3762.ApplicationArea.AFNType.AFN00H_F2: 
                             {
                                 string str = string.Empty;
                                 switch (e.appArea.DataUnit[0])
@@ -166,30 +166,30 @@ namespace SimulatedConcentrator
                                 recordLog.ShowSave(_data, title + str, ShowAndSave.Option.Receive, dt.Ticks);
                             }
                             break;                    
-                        case Entity3762.ApplicationArea.AFNType.DA10H_F21:
+                        case Entity3762.ApplicationArea.AFNType.AFN10H_F21:
 
                             recordLog.ShowSave(_data, "check Net", ShowAndSave.Option.Receive, dt.Ticks);
                             Handle10HF21(e);
                             break;
 
-                        case Entity3762.ApplicationArea.AFNType.DA10H_F112:
+                        case Entity3762.ApplicationArea.AFNType.AFN10H_F112:
                             
                             recordLog.ShowSave(_data, "check Ver", ShowAndSave.Option.Receive, dt.Ticks);
                             Handle10HF112(e);
                             break;
 
-                        case Entity3762.ApplicationArea.AFNType.DA14H_F2:
+                        case Entity3762.ApplicationArea.AFNType.AFN14H_F2:
 
                             recordLog.ShowSave(_data, title + " Timer", ShowAndSave.Option.Receive, dt.Ticks);
 
                             Entity3762.InfoArea info = new Entity3762.InfoAreaDown(false, (int)sequenceNum);
-                            Entity3762.ApplicationArea appl1 = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.DA14H_F2);
+                            Entity3762.ApplicationArea appl1 = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F2);
                             Entity3762 endata1 = new Entity3762(info, appl1, null, new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.RC2, Entity3762.ControlArea.CommunicationMode.A15H), 0x00);
                             Send(endata1.Data, 0, title + "r_Timer", ShowAndSave.Option.Send);
 
                             break;
 
-                        case Entity3762.ApplicationArea.AFNType.DA03H_F10:
+                        case Entity3762.ApplicationArea.AFNType.AFN03H_F10:
 
                             recordLog.ShowSave(_data, title, ShowAndSave.Option.Receive, dt.Ticks);                    
                             
@@ -202,18 +202,18 @@ namespace SimulatedConcentrator
                                 info = new Entity3762.InfoAreaDown(false, 0x100, false, 0, 0, true, false, false);
                                 Entity3762.ControlArea ca = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.RC0, Entity3762.ControlArea.CommunicationMode.A15H);
                                 byte[] hostAddr = hostAddress;
-                                appl1 = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.DA05H_F1, hostAddr);
+                                appl1 = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddr);
                                 endata1 = new Entity3762(info, appl1, null, ca, 0x00);
                                 Send(endata1.Data, 0, endata1.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.Send);
 
                             }
                             break;
 
-                        case Entity3762.ApplicationArea.AFNType.DA13H_F2:                           
+                        case Entity3762.ApplicationArea.AFNType.AFN13H_F2:                           
                            recordLog.ShowSave(_data, title + "_" +num, ShowAndSave.Option.Receive, dt.Ticks);
                             break;
 
-                        case Entity3762.ApplicationArea.AFNType.DA15H_F1:
+                        case Entity3762.ApplicationArea.AFNType.AFN15H_F1:
                             recordLog.ShowSave(_data, "15H-F1", ShowAndSave.Option.Receive, dt.Ticks);
                             Handle15HF1(e);
                             break;
@@ -287,7 +287,7 @@ namespace SimulatedConcentrator
                 bool isEnd = curIndex == imgDataList.Count - 1;
 
                 Entity3762.DT15H_F1 dataUnit = new Entity3762.DT15H_F1(fileSign, imgDataList.Count, curIndex, imgDataList[curIndex], isEnd);
-                Entity3762.ApplicationArea appl = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.DA15H_F1, dataUnit);
+                Entity3762.ApplicationArea appl = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN15H_F1, dataUnit);
                 Entity3762.InfoArea info = new Entity3762.InfoAreaDown(false, 0x100, false, 0, 0, true, false, false);
 
                 Entity3762 endata = new Entity3762(info, appl, null, null, 0x00);
@@ -352,7 +352,7 @@ namespace SimulatedConcentrator
 
             if (dataUnit[2] != 0)
             {
-                Entity3762.ApplicationArea appl = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.DA10H_F112, dataUnit);
+                Entity3762.ApplicationArea appl = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN10H_F112, dataUnit);
                 Entity3762 endata = new Entity3762(info, appl, null);
                 Send(endata.Data, interval_5s, curIndex.ToString());
             }

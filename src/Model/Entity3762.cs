@@ -427,32 +427,32 @@ namespace Model
         public class ApplicationArea
         {
             /// <summary>
-            /// AFN 与 Fn：值 = (AFN &lt;&lt; 8) | Fn；同一行的名称为同一值
+            /// AFN 与 Fn：值 = (AFN &lt;&lt; 8) | Fn
             /// </summary>
             public enum AFNType
             {
                 /// <summary>00H F1 确认</summary>
-                AFN00H_F1 = 0x0001, CONFIRM = 0x0001, ConfirmOrDeny = 0x0001, F1H = 0x0001, _3762_00_02_01 = 0x0001, _CCO_Repsonse = 0x0001,
+                AFN00H_F1 = 0x0001,
                 /// <summary>00H F2 否认</summary>
-                DENY = 0x0002, DataConfirm = 0x0002, F2H = 0x0002, _3762_02_00_01 = 0x0002,
+                AFN00H_F2 = 0x0002,
                 /// <summary>01H F1 硬件初始化（复位）</summary>
                 AFN01H_F1 = 0x0101,
                 /// <summary>01H F2 参数区初始化（清档案）</summary>
                 AFN01H_F2 = 0x0102,
                 /// <summary>03H F10 模块运行模式信息（复位后上报）</summary>
-                DA03H_F10 = 0x030A, LinkTestConfirm = 0x030A, F5H_A_F1 = 0x030A, _3762_00_00_03_01 = 0x030A,
+                AFN03H_F10 = 0x030A,
                 /// <summary>05H F1 设置主节点地址</summary>
-                AFN05H_F1 = 0x0501, DA05H_F1 = 0x0501, AddMeter = 0x0501, F5H = 0x0501, _CCO_Reset = 0x0501,
+                AFN05H_F1 = 0x0501,
                 /// <summary>05H F2 允许/禁止从节点事件上报</summary>
                 AFN05H_F2 = 0x0502,
                 /// <summary>06H F2 路由上报抄读数据</summary>
-                A14H_REP = 0x0602, TimerRepEvent = 0x0602,
+                AFN06H_F2 = 0x0602,
                 /// <summary>06H F5 上报从节点事件</summary>
-                A13H = 0x0605, Report = 0x0605, _3762_02_F1_04_04 = 0x0605,
+                AFN06H_F5 = 0x0605,
                 /// <summary>10H F21 查询网络拓扑信息</summary>
-                AFN10H_F21 = 0x1015, DA10H_F21 = 0x1015, RouteQuery = 0x1015, AF8H = 0x1015, _3762_02_00_04_02 = 0x1015,
+                AFN10H_F21 = 0x1015,
                 /// <summary>10H F112 查询节点版本信息</summary>
-                DA10H_F112 = 0x1070,
+                AFN10H_F112 = 0x1070,
                 /// <summary>11H F1 添加从节点</summary>
                 AFN11H_F1 = 0x1101,
                 /// <summary>12H F1 路由重启</summary>
@@ -460,19 +460,19 @@ namespace Model
                 /// <summary>12H F2 路由暂停</summary>
                 AFN12H_F2 = 0x1202,
                 /// <summary>13H F1 监控从节点</summary>
-                UpAct = 0x1301, F13H = 0x1301, _584F3C_TransparentTransmission = 0x1301,
+                AFN13H_F1 = 0x1301,
                 /// <summary>13H F2</summary>
-                DA13H_F2 = 0x1302,
+                AFN13H_F2 = 0x1302,
                 /// <summary>14H F1 路由请求抄读内容</summary>
-                A14H = 0x1401, TimerReqEvent = 0x1401,
+                AFN14H_F1 = 0x1401,
                 /// <summary>14H F2 路由请求集中器时钟</summary>
-                AFN14H_F2 = 0x1402, DA14H_F2 = 0x1402, Timer = 0x1402, TimerConfirmDeny = 0x1402, _33_81_01_01 = 0x1402,
+                AFN14H_F2 = 0x1402,
                 /// <summary>14H F3</summary>
-                _3762_F1_00_12_01_00 = 0x1403,
+                AFN14H_F3 = 0x1403,
                 /// <summary>15H F1 文件传输</summary>
-                DA15H_F1 = 0x1501,
+                AFN15H_F1 = 0x1501,
                 /// <summary>F1H F1 并发抄表</summary>
-                DataTrans = 0xF101, _3762_02_F1_02_F1 = 0xF101
+                AFNF1H_F1 = 0xF101
             }
 
             /// <summary>
@@ -615,12 +615,12 @@ namespace Model
                             _du.Add(0x02);
                         }
                         return _du.ToArray();
-                    case AFNType.UpAct:
+                    case AFNType.AFN13H_F1:
                         // 协议类型(1)=02 延时相关标志(1)=0 附属节点数(1)=0 报文长度(1) 报文
                         _du.AddRange(new byte[] { 0x02, 0x00, 0x00, (byte)_data.Length });
                         _du.AddRange(_data);
                         return _du.ToArray();
-                    case AFNType.DataTrans:
+                    case AFNType.AFNF1H_F1:
                         // 协议类型(1)=02 保留(1)=0 报文长度(2) 报文
                         _du.AddRange(new byte[] { 0x02, 0x00, (byte)(_data.Length & 0xFF), (byte)(_data.Length >> 8) });
                         _du.AddRange(_data);
@@ -646,17 +646,17 @@ namespace Model
             {
                 switch (_type)
                 {
-                    case AFNType.DA10H_F21:
+                    case AFNType.AFN10H_F21:
                         return new DT10H_F21(_du);
-                    case AFNType.DA10H_F112:
+                    case AFNType.AFN10H_F112:
                         return new DT10H_F112(_du);
-                    case AFNType.UpAct:
+                    case AFNType.AFN13H_F1:
                         return new DT13H_F1(_du);
-                    case AFNType.A14H:
+                    case AFNType.AFN14H_F1:
                         return new DT14H_F1(_du);
-                    case AFNType.A14H_REP:
+                    case AFNType.AFN06H_F2:
                         return new DT06H_F2(_du);
-                    case AFNType.DA15H_F1:
+                    case AFNType.AFN15H_F1:
                         return new DT15H_F1(_du);
                     default:
                         return null;

@@ -36,7 +36,7 @@ namespace SimulatedConcentrator.Tests
         {
             Entity3762 _e = new Entity3762(
                 new Entity3762.InfoAreaDown(true, 0x05, false, 0, 0, true, false, false, 0, 0, false, 0),
-                new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.UpAct, read645),
+                new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN13H_F1, read645),
                 new Entity3762.AddressArea(host, meter, null),
                 new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Requset, Entity3762.ControlArea.CommunicationMode.Routing), 0);
 
@@ -60,7 +60,7 @@ namespace SimulatedConcentrator.Tests
         {
             // F1H F1：协议 02，保留 00，长度(2)，645 帧
             Assert.Equal(H("02 00 10 00").Concat(read645),
-                new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.DataTrans, read645).DataUnit);
+                new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFNF1H_F1, read645).DataUnit);
             // 11H F1：数量，地址(低字节在前) + 协议 02
             Assert.Equal(H("02 01 00 00 00 00 00 02 02 00 00 00 00 00 02"),
                 new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN11H_F1, H("00 00 00 00 00 01 00 00 00 00 00 02")).DataUnit);
@@ -68,10 +68,10 @@ namespace SimulatedConcentrator.Tests
             Assert.Equal(H("66 55 44 33 22 11"), new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F1, host).DataUnit);
             Assert.Equal(H("00"), new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F2, 0).DataUnit);
             // 15H F1：文件标识 03，最后段 01，指令 00，总段数 10，段号 9，段长 2，数据
-            Assert.Equal(H("03 01 00 0A 00 09 00 00 00 02 00 AA BB"), new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.DA15H_F1,
+            Assert.Equal(H("03 01 00 0A 00 09 00 00 00 02 00 AA BB"), new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN15H_F1,
                 new Entity3762.DT15H_F1(0x03, 10, 9, H("AA BB"), true)).DataUnit);
             // 14H F2 不给数据：当前时间 秒 分 时 日 月 年（BCD）
-            byte[] _t = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.DA14H_F2).DataUnit;
+            byte[] _t = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F2).DataUnit;
             Func<byte, int> _bcd = b => (b >> 4) * 10 + (b & 0x0F);
             DateTime _time = new DateTime(2000 + _bcd(_t[5]), _bcd(_t[4]), _bcd(_t[3]), _bcd(_t[2]), _bcd(_t[1]), _bcd(_t[0]));
             Assert.InRange((DateTime.Now - _time).TotalSeconds, -1, 10);
@@ -113,7 +113,7 @@ namespace SimulatedConcentrator.Tests
                 + "68 01 00 00 00 00 00 68 91 08 33 33 34 33 33 45 67 89 9F 16 7A 16"));
 
             Assert.True(_e.IsRightPacket);
-            Assert.Equal(Entity3762.ApplicationArea.AFNType.UpAct, _e.appArea.Type);
+            Assert.Equal(Entity3762.ApplicationArea.AFNType.AFN13H_F1, _e.appArea.Type);
             Assert.Equal(5, _e.infoArea.SequenceNum);
             Assert.Equal(meter, _e.addressArea.OriAddress);
             Entity3762.DT13H_F1 _dt = (Entity3762.DT13H_F1)_e.appArea.DataUnitObj;
@@ -126,7 +126,7 @@ namespace SimulatedConcentrator.Tests
         {
             Entity3762 _e = new Entity3762(H("68 18 00 C3 00 00 00 00 00 09 14 01 00 01 01 00 00 00 00 00 01 00 E4 16"));
 
-            Assert.Equal(Entity3762.ApplicationArea.AFNType.A14H, _e.appArea.Type);
+            Assert.Equal(Entity3762.ApplicationArea.AFNType.AFN14H_F1, _e.appArea.Type);
             Assert.Equal(meter, ((Entity3762.DT14H_F1)_e.appArea.DataUnitObj).Address);
         }
 
@@ -136,7 +136,7 @@ namespace SimulatedConcentrator.Tests
             Entity3762 _e = new Entity3762(H("68 35 00 C3 04 30 00 00 00 0A 01 00 00 00 00 00 66 55 44 33 22 11 06 02 00 01 00 02 0A 00 14 "
                 + "68 01 00 00 00 00 00 68 91 08 33 33 34 33 33 45 67 89 9F 16 E4 16"));
 
-            Assert.Equal(Entity3762.ApplicationArea.AFNType.A14H_REP, _e.appArea.Type);
+            Assert.Equal(Entity3762.ApplicationArea.AFNType.AFN06H_F2, _e.appArea.Type);
             Assert.Equal(3, ((Entity3762.InfoAreaUp)_e.infoArea).ActualPhaseSign);
             Assert.Equal(meter, _e.addressArea.OriAddress);
             Assert.Equal(reply645, ((Entity3762.DT06H_F2)_e.appArea.DataUnitObj).Content);
@@ -147,7 +147,7 @@ namespace SimulatedConcentrator.Tests
         {
             Entity3762 _e = new Entity3762(H("68 13 00 83 00 00 00 00 00 21 15 01 00 03 00 00 00 BD 16"));
 
-            Assert.Equal(Entity3762.ApplicationArea.AFNType.DA15H_F1, _e.appArea.Type);
+            Assert.Equal(Entity3762.ApplicationArea.AFNType.AFN15H_F1, _e.appArea.Type);
             Assert.Equal(3u, ((Entity3762.DT15H_F1)_e.appArea.DataUnitObj).Numofparagraph);
         }
 
@@ -157,7 +157,7 @@ namespace SimulatedConcentrator.Tests
             Entity3762 _e = new Entity3762(H("68 24 00 83 00 00 00 00 00 30 10 80 0D 02 00 01 00 02 "
                 + "66 55 44 33 22 11 00 01 01 00 00 00 00 00 01 01 BE 16"));
 
-            Assert.Equal(Entity3762.ApplicationArea.AFNType.DA10H_F112, _e.appArea.Type);
+            Assert.Equal(Entity3762.ApplicationArea.AFNType.AFN10H_F112, _e.appArea.Type);
             Entity3762.DT10H_F112 _dt = (Entity3762.DT10H_F112)_e.appArea.DataUnitObj;
             Assert.Equal("0100", _dt.nodeInfo10F112s[0].SwVersion.ToString("X4"));
             Assert.Equal(meter, _dt.nodeInfo10F112s[1].Address);
