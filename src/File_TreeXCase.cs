@@ -55,9 +55,8 @@ namespace SimulatedConcentrator
                     IsBeijingCases = true;
                 }
 
-                XmlElement element = (XmlElement)node;
                 var caseID = chapterOrder++;
-                ParseXcaseBranch(element, null, ref result, caseID.ToString(), IsBeijingCases);
+                ParseXcaseBranch(node, null, ref result, caseID.ToString(), IsBeijingCases);
             }
             return result;
         }
@@ -72,7 +71,7 @@ namespace SimulatedConcentrator
             if (nodeName != "cco" && nodeName != "sta" && nodeName != "cco/sta" && node.ChildNodes.Count < 1)
             {
                 parent.childCaseCnt++;
-                var child1 = new XNode
+                var caseNode = new XNode
                 {
                     isCase = true,
                     name = caseID + " " + node.GetAttribute("name"),
@@ -80,27 +79,27 @@ namespace SimulatedConcentrator
                     tagName = ((XmlElement)node.ParentNode).GetAttribute("name"),
                     isBeijingCases = isBeijingCases
                 };
-                parent.children.Add(child1);
+                parent.children.Add(caseNode);
             }
             else
             {
-                var grandfather = new XNode();
-                grandfather.isCase = false;
-                grandfather.name = node.GetAttribute("name");
+                var branchNode = new XNode();
+                branchNode.isCase = false;
+                branchNode.name = node.GetAttribute("name");
 
                 int caseOrdor = 1;
                 foreach (XmlElement childNode in node.ChildNodes)
                 {
-                    ParseXcaseBranch(childNode, grandfather, ref xnodeList, caseID + "." + caseOrdor++, isBeijingCases);
+                    ParseXcaseBranch(childNode, branchNode, ref xnodeList, caseID + "." + caseOrdor++, isBeijingCases);
                 }
                 if (parent != null)
                 {
-                    parent.children.Add(grandfather);
-                    parent.childCaseCnt += grandfather.childCaseCnt;
+                    parent.children.Add(branchNode);
+                    parent.childCaseCnt += branchNode.childCaseCnt;
                 }
                 else
                 {
-                    xnodeList.Add(grandfather);
+                    xnodeList.Add(branchNode);
                 }
             }
 

@@ -163,7 +163,7 @@ namespace SimulatedConcentrator
         /// <summary>
         /// 超时最小的任务序号
         /// </summary>
-        protected int taskCounter = 0;
+        protected int minTimeoutTaskIndex = 0;
         /// <summary>
         /// 本轮已入网节点个数
         /// </summary>
@@ -460,9 +460,9 @@ namespace SimulatedConcentrator
 
                 limitNetAssocRate = main.netAssocRate_checkBox.Checked;
                 netAssocRateValue = Convert.ToInt32(main.netAssocRate_textBox.Text);
-                if (netAssocRateValue > interval_100ms || netAssocRateValue == 0)
+                if (netAssocRateValue > 100 || netAssocRateValue == 0)
                 {
-                    netAssocRateValue = interval_100ms;
+                    netAssocRateValue = 100;
                 }
 
 
@@ -493,7 +493,7 @@ namespace SimulatedConcentrator
             }
             Thread _waitEnd = new Thread(delegate ()
             {
-                Thread.Sleep(1000);
+                Thread.Sleep(interval_1s);
                 recordLog.ShowSave("强制结束任务", stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
                 isWorking = false;
             });
@@ -574,12 +574,10 @@ namespace SimulatedConcentrator
             MeterIAP.meterList = new List<MeterIAP>();
             isFirstRound = true;
             meterArray = new List<byte[]>();
-            byte[] _b;
             for (int i = 0; i < _addrBox.CheckedItems.Count; i++)
             {
                 string _sTemp = _addrBox.CheckedItems[i].ToString().PadLeft(12, '0');
-                _b = UsefullFuncClass.HexStringToHexByte(_sTemp);
-                meterArray.Add(_b);
+                meterArray.Add(UsefullFuncClass.HexStringToHexByte(_sTemp));
             }
 
             if (meterArray.Count > 0)
@@ -635,7 +633,7 @@ namespace SimulatedConcentrator
                     }
                     else
                     {
-                        Thread.Sleep((int)interval_1ms);
+                        Thread.Sleep(interval_1ms);
                     }
                     rxMutex.ReleaseMutex();
                 }
@@ -773,7 +771,7 @@ namespace SimulatedConcentrator
         {
             netTestState = NetTestState.RoundEnd;
             nextTestState = NetTestState.RoundEnd;
-            ControlTimerStart(100);
+            ControlTimerStart(interval_100ms);
         }
         /// <summary>
         /// 统一开启控制定时器并设置超时时间
@@ -988,7 +986,7 @@ namespace SimulatedConcentrator
         /// </summary>
         protected virtual int CheckNetFunction()
         {
-            if (limitNetAssocRate && (assoc_num * interval_100ms / MeterOfConcentrator.meterList.Count >= netAssocRateValue))
+            if (limitNetAssocRate && (assoc_num * 100 / MeterOfConcentrator.meterList.Count >= netAssocRateValue))
             {//可以设置达到xx%后，将AFFF入网设置为0，缩短测试时间
                 Entity3762.ApplicationArea _appArea;
                 Entity3762.InfoAreaDown _infoDown = new Entity3762.InfoAreaDown(false, 256, false, 0, 0, true, false, false, 0, 0);
@@ -1004,7 +1002,7 @@ namespace SimulatedConcentrator
             _meterStartNodeNum[1] = (byte)((meterNumCount >> 8) & 0xFF);
             //设为：0 表示本地址本身
             int _allNodeNum = meterArray.Count + 2;
-            if (_allNodeNum - meterNumCount >= (int)addMeterMax)
+            if (_allNodeNum - meterNumCount >= addMeterMax)
             {
                 _meterStartNodeNum[2] = (byte)addMeterMax;
             }
@@ -1057,7 +1055,7 @@ namespace SimulatedConcentrator
                 ControlTimerStart(3000);
             }
 
-            if (_isReady || limitNetAssocRate && (assoc_num * interval_100ms / MeterOfConcentrator.meterList.Count >= netAssocRateValue))
+            if (_isReady || limitNetAssocRate && (assoc_num * 100 / MeterOfConcentrator.meterList.Count >= netAssocRateValue))
             {//可以设置达到xx%后，将AFFF入网设置为0，缩短测试时间
                 Entity3762.ApplicationArea _appArea;
                 Entity3762.InfoAreaDown _infoDown = new Entity3762.InfoAreaDown(false, 256, false, 0, 0, true, false, false, 0, 0);
@@ -1073,7 +1071,7 @@ namespace SimulatedConcentrator
         protected void Handle10HF21(Entity3762 _e3762)
         {
             Entity3762.DT10H_F21 _dt10_F21 = _e3762.appArea.DataUnitObj as Entity3762.DT10H_F21;
-            string s = string.Empty;
+            string _sOffline = string.Empty;
             assoc_num = _dt10_F21.NodeNumTotal - 1;
             recordLog.ShowSave("sta had associated: " + assoc_num.ToString(), "online", ShowAndSave.Option.SaveAndSave, 0, false, true, true);
 
@@ -1128,7 +1126,7 @@ namespace SimulatedConcentrator
                 {
                     if (!MeterIAP.meterList[j].isAlive)
                     {
-                        s = s + UsefullFuncClass.byteToHexStringNoSpace(MeterIAP.meterList[j].Address) + "; ";
+                        _sOffline = _sOffline + UsefullFuncClass.byteToHexStringNoSpace(MeterIAP.meterList[j].Address) + "; ";
                     }
                 }
             }
@@ -1138,16 +1136,16 @@ namespace SimulatedConcentrator
                 {
                     if (!MeterOfConcentrator.meterList[j].isAlive)
                     {
-                        s = s + UsefullFuncClass.byteToHexStringNoSpace(MeterOfConcentrator.meterList[j].Address) + "; ";
+                        _sOffline = _sOffline + UsefullFuncClass.byteToHexStringNoSpace(MeterOfConcentrator.meterList[j].Address) + "; ";
                     }
                 }
             }
 
 
-            recordLog.ShowSave(s, "offline", ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+            recordLog.ShowSave(_sOffline, "offline", ShowAndSave.Option.SaveAndSave, 0, false, true, true);
             if (_dt10_F21.NodeNum == addMeterLast)
             {
-                ControlTimerStart(1);
+                ControlTimerStart(interval_1ms);
             }
             else
             {
@@ -1225,7 +1223,7 @@ namespace SimulatedConcentrator
                     if (item.TimeoutInterval < _minValue)
                     {
                         _minValue = item.TimeoutInterval;
-                        taskCounter = item.NumInt;
+                        minTimeoutTaskIndex = item.NumInt;
                     }
                     _ret = true;
                 }
@@ -1294,11 +1292,11 @@ namespace SimulatedConcentrator
                 return;//直接退出方法
             }
 
-            if (taskList.Count > 0 && taskList[taskCounter].IsTaskWorking && taskList[taskCounter].TimeoutInterval <= 10)
+            if (taskList.Count > 0 && taskList[minTimeoutTaskIndex].IsTaskWorking && taskList[minTimeoutTaskIndex].TimeoutInterval <= 10)
             {
-                taskList[taskCounter].TimerReset();
+                taskList[minTimeoutTaskIndex].TimerReset();
 
-                HandleReceiveTask(taskList[taskCounter], DateTime.Now);
+                HandleReceiveTask(taskList[minTimeoutTaskIndex], DateTime.Now);
             }
             else
             {
@@ -1383,7 +1381,7 @@ namespace SimulatedConcentrator
                     if (roundStatistic != null && !roundStatistic.IsFinishRound)
                     {
                         netTestState = NetTestState.ReadMeter;
-                        ControlTimerStart(1);
+                        ControlTimerStart(interval_1ms);
                     }
                 }
                 else
@@ -1416,7 +1414,7 @@ namespace SimulatedConcentrator
             {
                 recordLog.ShowSave(isWorking.ToString() + " " + _waitEnd.ThreadState.ToString(),
                     stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
-                Thread.Sleep((int)(interval_500ms * 3));
+                Thread.Sleep(interval_500ms * 3);
                 System.Windows.Forms.Application.DoEvents();
             }
 
@@ -1537,7 +1535,7 @@ namespace SimulatedConcentrator
                 case NetTestState.Confirm:
                 case NetTestState.Route_Rx:
                     _conArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.CommunicationB);
-                    _info = new Entity3762.InfoAreaDown(false, (int)_data[0], false, 0, 0, false, false, false, 0, 0);
+                    _info = new Entity3762.InfoAreaDown(false, _data[0], false, 0, 0, false, false, false, 0, 0);
                     _appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN00H_F1, null);
                     break;
                 default:
@@ -1683,19 +1681,17 @@ namespace SimulatedConcentrator
             }
             catch (Exception ex)
             {
-                string _error = ex.ToString();
-                MessageBox.Show(_error);
+                MessageBox.Show(ex.ToString());
                 return false;
             }
             finally
             {
-                IntPtr _t = new IntPtr(_excel.Hwnd);
-                int _k = 0;
-                GetWindowThreadProcessId(_t, out _k);
-                if (_k != 0)
+                IntPtr _hwnd = new IntPtr(_excel.Hwnd);
+                int _processId = 0;
+                GetWindowThreadProcessId(_hwnd, out _processId);
+                if (_processId != 0)
                 {
-                    Process _p = Process.GetProcessById(_k);
-                    _p.Kill();
+                    Process.GetProcessById(_processId).Kill();
                 }
             }
         }

@@ -71,7 +71,7 @@ namespace SimulatedConcentrator
                             }
                             else
                             {
-                                ControlTimerStart((int)1);//查询间隔再缩小，但应对集中器掉电情况，启动后，第一帧不能马上发送
+                                ControlTimerStart(interval_1ms);//查询间隔再缩小，但应对集中器掉电情况，启动后，第一帧不能马上发送
                             }
                             break;
                         case Model.Entity3762.ApplicationArea.AFNType.AFN00H_F2:
@@ -80,7 +80,7 @@ namespace SimulatedConcentrator
                             {
                                 case 0:
                                     sTemp = " timeout";
-                                    ControlTimerStart((int)1);//查询间隔再缩小，但应对集中器掉电情况，启动后，第一帧不能马上发送
+                                    ControlTimerStart(interval_1ms);//查询间隔再缩小，但应对集中器掉电情况，启动后，第一帧不能马上发送
                                     break;
                                 case 1:
                                     sTemp = " invalid DT";
@@ -238,13 +238,13 @@ namespace SimulatedConcentrator
         /// </summary>
         protected override int CheckNetFunction()
         {
-            int checkType = base.CheckNetFunction();
-            if (checkType == 0)
+            int checkResult = base.CheckNetFunction();
+            if (checkResult == 0)
             {
                 netTestState = NetTestState.ReadMeter;//网络检查完毕后，进入读表端口候电状态
                 ControlTimerStart(interval_1s);
             }
-            return checkType;
+            return checkResult;
         }
     }
 }

@@ -63,8 +63,7 @@ namespace SimulatedConcentrator
         if (e3762 != null && e3762.IsRightPacket)
         {
           seqNum = e3762.infoArea.SequenceNum;
-          string strSeqNum = string.Empty;
-          strSeqNum = seqNum.ToString("X2");
+          string strSeqNum = seqNum.ToString("X2");
           Interlocked.Increment(ref receiveCount);//接收统计次数。
           string str = e3762.appArea.Type.ToString();
 
@@ -93,7 +92,7 @@ namespace SimulatedConcentrator
               }
               else
               {
-                ControlTimerStart(1);
+                ControlTimerStart(interval_1ms);
               }
               break;
             #endregion
@@ -104,7 +103,7 @@ namespace SimulatedConcentrator
               {
                 case 0:
                   strForNAC = " timeout";
-                  ControlTimerStart(1);
+                  ControlTimerStart(interval_1ms);
                   break;
                 case 1:
                   strForNAC = " invalid DT";
@@ -174,7 +173,7 @@ namespace SimulatedConcentrator
               else
               {
                 Entity3762.InfoAreaDown infoArea = new Entity3762.InfoAreaDown(false, 256, false, 0, 0, true, false, false, 0, 0, false, 0);
-                Entity3762.ControlArea control = new Entity3762.ControlArea(0x00, Entity3762.ControlArea.CommunicationMode.Module);
+                Entity3762.ControlArea control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Reply, Entity3762.ControlArea.CommunicationMode.Module);
                 Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddress, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
                 Entity3762 m_e3762F5H = new Entity3762(infoArea, appArea, null, control, 0);
                 Send(m_e3762F5H.Data, 0, m_e3762F5H.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.SEND, 0);
@@ -269,7 +268,7 @@ namespace SimulatedConcentrator
             listData.Add(0);
 
             Entity3762.ControlArea control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Down, Entity3762.ControlArea.CommunicationMode.Module);
-            Entity3762.InfoAreaDown infoArea = new Entity3762.InfoAreaDown(true, (int)_e3762.infoArea.SequenceNum, false, 0, 0, false, false, false, 0, 0, false, 0);
+            Entity3762.InfoAreaDown infoArea = new Entity3762.InfoAreaDown(true, _e3762.infoArea.SequenceNum, false, 0, 0, false, false, false, 0, 0, false, 0);
             Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F1, listData.ToArray(), Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
             Entity3762.AddressArea addArea = new Entity3762.AddressArea(hostAddress, meter.Address, null);
             Entity3762 m_e3762A14H_Dn = new Entity3762(infoArea, appArea, addArea, control, 0);
@@ -310,8 +309,7 @@ namespace SimulatedConcentrator
         }
         else
         {
-          long meterTime = timeRorMeter.GetTimeTicks();
-          ts = new TimeSpan(meterTime);
+          ts = new TimeSpan(timeRorMeter.GetTimeTicks());
 
           Entity3762.DT06H_F2 dtUnit = _e3762.appArea.DataUnitObj as Entity3762.DT06H_F2;
           MeterOfConcentrator meter;
@@ -319,8 +317,8 @@ namespace SimulatedConcentrator
             meter = SearchMeter(_e3762.addressArea.OriAddress);
           else
           {
-            Entity645 Entity645 = new Entity645(dtUnit.Content);
-            meter = SearchMeter(Entity645.Address);
+            Entity645 e645 = new Entity645(dtUnit.Content);
+            meter = SearchMeter(e645.Address);
           }
           if (meter == null || meter.SerialNum != curMeter.SerialNum)//回复的表地不匹配，认为超时。
           {
@@ -357,7 +355,7 @@ namespace SimulatedConcentrator
     {
       Entity3762.InfoArea infoArea = new Entity3762.InfoAreaDown(false, 256, false, 0, 0, true, false, false, 0, 0, false, 0);
       Entity3762.ApplicationArea appArea = null;
-      Entity3762.ControlArea control = new Entity3762.ControlArea(0x00, Entity3762.ControlArea.CommunicationMode.Module);
+      Entity3762.ControlArea control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Reply, Entity3762.ControlArea.CommunicationMode.Module);
       switch (_nts)
       {
         case NetTestState.Route_Tx:
@@ -379,15 +377,15 @@ namespace SimulatedConcentrator
     /// <returns>超时判断，0为全成功，-1为超时失败，1为数据出错失败。</returns>
     protected override int CheckNetFunction()
     {
-      int search = base.CheckNetFunction();
+      int checkResult = base.CheckNetFunction();
 
-      if (search == 0)
+      if (checkResult == 0)
       {//抄读完成。
         netTestState = NetTestState.ReStart;
         ControlTimerStart(interval_1s);
       }
 
-      return search;
+      return checkResult;
     }
   }
 }

@@ -50,7 +50,7 @@ namespace SimulatedConcentrator
         protected override void Handle3762Frame(byte[] _data)
         {
             DateTime dt = DateTime.Now;
-            byte ara_num = 0xFF;
+            byte seqNum = 0xFF;
             Entity3762 e3762_receive = null;
             try
             {
@@ -59,8 +59,8 @@ namespace SimulatedConcentrator
                 // 校验成功处理
                 if (e3762_receive != null && e3762_receive.IsRightPacket)
                 {
-                    ara_num = e3762_receive.infoArea.SequenceNum;
-                    String str_num = ara_num.ToString("X2");
+                    seqNum = e3762_receive.infoArea.SequenceNum;
+                    String str_num = seqNum.ToString("X2");
                     System.Threading.Interlocked.Increment(ref receiveCount);
 
                     // 通讯类型
@@ -103,7 +103,7 @@ namespace SimulatedConcentrator
                         if (netTestState == NetTestState.Wait_03H_F10)
                             ControlTimerStart(interval_20s);
                         else
-                            ControlTimerStart(1);
+                            ControlTimerStart(interval_1ms);
                     }
                     else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN00H_F2)
                     {
@@ -113,7 +113,7 @@ namespace SimulatedConcentrator
                         {
                             case 0x00:
                                 str_rcv = " timeout";
-                                ControlTimerStart(1);
+                                ControlTimerStart(interval_1ms);
                                 break;
                             case 0x01:
                                 str_rcv = " invalid DT";
@@ -157,7 +157,7 @@ namespace SimulatedConcentrator
                         recordLog.ShowSave(_data, str_type + " Timer",
                            ShowAndSave.Option.Hide, dt.Ticks);
 
-                        Entity3762.InfoAreaDown infoarea = new Entity3762.InfoAreaDown(false, ara_num, false, 0x00, 0x00, false, false, false, 0x00, 0x00, false, 0);
+                        Entity3762.InfoAreaDown infoarea = new Entity3762.InfoAreaDown(false, seqNum, false, 0x00, 0x00, false, false, false, 0x00, 0x00, false, 0);
                         Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(
                             Entity3762.ApplicationArea.AFNType.AFN14H_F2, null);
 
@@ -204,21 +204,21 @@ namespace SimulatedConcentrator
                             ShowAndSave.Option.Hide, dt.Ticks);
 
                         // 依次提取数据
-                        byte[] add = null;
+                        byte[] meterAddr = null;
                         List<ProtocolReceiveClass.DataAnalysisResult> listDAR = ProtocolReceiveClass.AnalysisByteArray(e3762_receive.appArea.DataUnit,
                             ProtocolReceiveClass.FrameType._645);
                         foreach (ProtocolReceiveClass.DataAnalysisResult t in listDAR)
                         {
                             if (t.fType == ProtocolReceiveClass.FrameType._645)
                             {
-                                add = new Entity645(t.data).Address;
+                                meterAddr = new Entity645(t.data).Address;
                                 break;
                             }
                         }
 
                         foreach (MeterOfConcentrator meter in MeterOfConcentrator.meterList)
                         {
-                            if (UsefullFuncClass.InquireByteArrayIsExsit(add, meter.Address))
+                            if (UsefullFuncClass.InquireByteArrayIsExsit(meterAddr, meter.Address))
                             {
                             }
                         }
@@ -227,7 +227,7 @@ namespace SimulatedConcentrator
                         Entity3762.ControlArea controlArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType._3762_UP,
                                 Entity3762.ControlArea.CommunicationMode._3761_06);
 
-                        Entity3762.InfoAreaDown infoarea = new Entity3762.InfoAreaDown(false, ara_num, false, 0x00, 0x00, false, false, false, 0x00, 0x00, false, 0);
+                        Entity3762.InfoAreaDown infoarea = new Entity3762.InfoAreaDown(false, seqNum, false, 0x00, 0x00, false, false, false, 0x00, 0x00, false, 0);
                         Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(
                             Entity3762.ApplicationArea.AFNType.AFN00H_F1);
 
@@ -242,12 +242,12 @@ namespace SimulatedConcentrator
 
                         Entity645.ControlArea controlArea_645 = new Entity645.ControlArea(Entity645.ControlArea.FunctionCode._645_20, false, false, false);
                         Entity645.DataArea dataArea_645 = new Entity645.DataArea(Entity645.ConstontData.eventClearDT, Entity645.ConstontData.eventClearData);
-                        Entity645 e645 = new Entity645(controlArea_645, dataArea_645, add, 0x00, false);
+                        Entity645 e645 = new Entity645(controlArea_645, dataArea_645, meterAddr, 0x00, false);
 
                         appArea = new Entity3762.ApplicationArea(
                             Entity3762.ApplicationArea.AFNType.AFN13H_F1, e645.Data);
 
-                        Entity3762.AddressArea addressArea = new Entity3762.AddressArea(hostAddress, add);
+                        Entity3762.AddressArea addressArea = new Entity3762.AddressArea(hostAddress, meterAddr);
 
                         infoarea = new Entity3762.InfoAreaDown(true, 0x100, false, 0x00, 0x00, true, false, false, 0x00, 0x00, false, 0);
 

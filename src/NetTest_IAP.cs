@@ -65,8 +65,8 @@ namespace SimulatedConcentrator
             FileStream stream = new FileStream(_path, FileMode.Open, FileAccess.Read);
             BinaryReader reader = new BinaryReader(stream);
             int fileDataLength = 1024;
-            int num = (int)stream.Length / fileDataLength;
-            for (int i = 0; i < num; i++)
+            int blockCount = (int)stream.Length / fileDataLength;
+            for (int i = 0; i < blockCount; i++)
             {
                 byte[] data = reader.ReadBytes(fileDataLength);
                 imgDataList.Add(data);
@@ -74,7 +74,7 @@ namespace SimulatedConcentrator
 
             if (stream.Length % fileDataLength != 0)
             {
-                byte[] data = reader.ReadBytes((int)stream.Length - num * fileDataLength);
+                byte[] data = reader.ReadBytes((int)stream.Length - blockCount * fileDataLength);
                 imgDataList.Add(data);
             }
         }
@@ -95,7 +95,7 @@ namespace SimulatedConcentrator
                 if (e != null && e.IsRightPacket)
                 {
                     sequenceNum = e.infoArea.SequenceNum;
-                    string num = sequenceNum.ToString("X2");
+                    string seqString = sequenceNum.ToString("X2");
                     Interlocked.Increment(ref receiveCount);
 
                     string title = e.appArea.Type.ToString();
@@ -132,7 +132,7 @@ namespace SimulatedConcentrator
                                 }
                                 else
                                 {
-                                    ControlTimerStart(1);
+                                    ControlTimerStart(interval_1ms);
                                 }
                             }
                             break;
@@ -143,7 +143,7 @@ namespace SimulatedConcentrator
                                 {
                                     case 0:
                                         str = " timeout";
-                                        ControlTimerStart(1);
+                                        ControlTimerStart(interval_1ms);
                                         
                                         break;
                                     case 1:
@@ -182,10 +182,10 @@ namespace SimulatedConcentrator
 
                             recordLog.ShowSave(_data, title + " Timer", ShowAndSave.Option.Receive, dt.Ticks);
 
-                            Entity3762.InfoArea info = new Entity3762.InfoAreaDown(false, (int)sequenceNum);
-                            Entity3762.ApplicationArea appl1 = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F2);
-                            Entity3762 endata1 = new Entity3762(info, appl1, null, new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.RC2, Entity3762.ControlArea.CommunicationMode.A15H), 0x00);
-                            Send(endata1.Data, 0, title + "r_Timer", ShowAndSave.Option.Send);
+                            Entity3762.InfoArea info = new Entity3762.InfoAreaDown(false, sequenceNum);
+                            Entity3762.ApplicationArea appl = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F2);
+                            Entity3762 endata = new Entity3762(info, appl, null, new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.RC2, Entity3762.ControlArea.CommunicationMode.A15H), 0x00);
+                            Send(endata.Data, 0, title + "r_Timer", ShowAndSave.Option.Send);
 
                             break;
 
@@ -201,16 +201,15 @@ namespace SimulatedConcentrator
                             {
                                 info = new Entity3762.InfoAreaDown(false, 0x100, false, 0, 0, true, false, false);
                                 Entity3762.ControlArea ca = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.RC0, Entity3762.ControlArea.CommunicationMode.A15H);
-                                byte[] hostAddr = hostAddress;
-                                appl1 = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddr);
-                                endata1 = new Entity3762(info, appl1, null, ca, 0x00);
-                                Send(endata1.Data, 0, endata1.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.Send);
+                                appl = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddress);
+                                endata = new Entity3762(info, appl, null, ca, 0x00);
+                                Send(endata.Data, 0, endata.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.Send);
 
                             }
                             break;
 
                         case Entity3762.ApplicationArea.AFNType.AFN13H_F2:                           
-                           recordLog.ShowSave(_data, title + "_" +num, ShowAndSave.Option.Receive, dt.Ticks);
+                           recordLog.ShowSave(_data, title + "_" +seqString, ShowAndSave.Option.Receive, dt.Ticks);
                             break;
 
                         case Entity3762.ApplicationArea.AFNType.AFN15H_F1:
@@ -240,19 +239,19 @@ namespace SimulatedConcentrator
 
         private void Handle15HF1(Entity3762 _e3762)
         {
-            Entity3762.DT15H_F1 obj=_e3762.appArea.DataUnitObj as Entity3762.DT15H_F1;
-            if (obj.Numofparagraph!=0xffffffff)
+            Entity3762.DT15H_F1 dtUnit=_e3762.appArea.DataUnitObj as Entity3762.DT15H_F1;
+            if (dtUnit.Numofparagraph!=0xffffffff)
             {
                 curIndex++;
-                ControlTimerStart(1);
+                ControlTimerStart(interval_1ms);
             }
         }
 
         private void Handle10HF112(Entity3762 _e3762)
         {
-            Entity3762.DT10H_F112 obj = _e3762.appArea.DataUnitObj as Entity3762.DT10H_F112;
+            Entity3762.DT10H_F112 dtUnit = _e3762.appArea.DataUnitObj as Entity3762.DT10H_F112;
 
-            foreach (Entity3762.NodeInfo10F112 nfn in obj.nodeInfo10F112s)
+            foreach (Entity3762.NodeInfo10F112 nfn in dtUnit.nodeInfo10F112s)
             {
                 for (int i = 0; i < MeterIAP.meterList.Count; i++)
                 {
@@ -277,7 +276,7 @@ namespace SimulatedConcentrator
                 }
             }
 
-            ControlTimerStart(1);
+            ControlTimerStart(interval_1ms);
         }   
 
         private int SendIMGfileToCCO()
@@ -337,7 +336,7 @@ namespace SimulatedConcentrator
 
             if (totalNum - curIndex + 1 >= CheckNum)
             {
-                dataUnit[2] = 15;
+                dataUnit[2] = CheckNum;
             }
             else if (totalNum-curIndex + 1 > 0)
             {
@@ -359,8 +358,7 @@ namespace SimulatedConcentrator
             else
             {
                 bool check = true;
-                long sp = timeRorMeter.GetTimeTicks();
-                TimeSpan tp=new TimeSpan(sp) ;
+                TimeSpan tp = new TimeSpan(timeRorMeter.GetTimeTicks());
                 bool isTimeOut=tp.TotalSeconds>maxTime;
 
 
@@ -451,16 +449,16 @@ namespace SimulatedConcentrator
                 {
 
                    
-                    int num;
+                    int addCount;
                     if (meterArray.Count-meterNumCount >= CheckNum)
                     {
-                        num = CheckNum;
+                        addCount = CheckNum;
                     }
                     else
                     {
-                        num = meterArray.Count - meterNumCount;
+                        addCount = meterArray.Count - meterNumCount;
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < addCount; i++)
                     {
                         if (isFirstRound && !timeout)
                         {
@@ -501,8 +499,7 @@ namespace SimulatedConcentrator
 
         protected override int RoundEndFunction()
         {
-            long sp = timeRorMeter.GetTimeTicks();
-            TimeSpan tp = new TimeSpan(sp);
+            TimeSpan tp = new TimeSpan(timeRorMeter.GetTimeTicks());
             recordLog.ShowSave("文件升级用时：" + tp.TotalSeconds, "END",ShowAndSave.Option.End);
 
 

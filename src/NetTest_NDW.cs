@@ -117,7 +117,7 @@ namespace SimulatedConcentrator
                         }
                         else
                         {
-                            ControlTimerStart(1);
+                            ControlTimerStart(interval_1ms);
                         }                      
                         break;
 
@@ -126,7 +126,7 @@ namespace SimulatedConcentrator
                         switch ((Entity3762_SouthNew.ApplicationArea.DenyFrame)(e.AppArea.DiContent[0]))
                         {
                             case Entity3762_SouthNew.ApplicationArea.DenyFrame.F0A0_NotSupport:
-                                ControlTimerStart(1);
+                                ControlTimerStart(interval_1ms);
                                 break;
                             case Entity3762_SouthNew.ApplicationArea.DenyFrame.F0A0_TaskFull:
                                 TaskAddFail(e.AppArea.SequenceNum);
@@ -150,25 +150,25 @@ namespace SimulatedConcentrator
                         }
                         else
                         {
-                            int addr = e.AppArea.DiContent[0] + (e.AppArea.DiContent[1] << 8);
+                            int taskId = e.AppArea.DiContent[0] + (e.AppArea.DiContent[1] << 8);
                             foreach (NetTestTask_South nt in taskList)
                             {
                                 if (nt == null || !nt.IsTaskWorking) continue;//没被执行且没开始
-                                if (nt.CompareSequenceNum(addr)
+                                if (nt.CompareSequenceNum(taskId)
                                     && UsefullFuncClass.InquireByteArrayIsExsit(e.AddrArea.OriAddress, nt.Meter.Address, 0, 0)
                                     )
                                 {
                                     find = true;
-                                    string str1 = UsefullFuncClass.byteToHexString(_data);
+                                    string sRecv = UsefullFuncClass.byteToHexString(_data);
                                     if (e.AppArea.DiContent.Length < 17)//回码16位
                                     {
-                                        HandleReceiveTask(nt, dt, true, null, str1);
+                                        HandleReceiveTask(nt, dt, true, null, sRecv);
                                     }                                    
                                     else
                                     {
                                         byte[] okArray = new byte[e.AppArea.DiContent[2]];
                                         Array.Copy(e.AppArea.DiContent, 3, okArray, 0, okArray.Length);
-                                        HandleReceiveTask(nt, dt, false, okArray, str1, sequenceNum);
+                                        HandleReceiveTask(nt, dt, false, okArray, sRecv, sequenceNum);
                                     }
                                     break;
                                 }  
@@ -182,12 +182,12 @@ namespace SimulatedConcentrator
                         break;
 
                     case Entity3762_SouthNew.ApplicationArea.DiType.AFN05H_F5:
-                        int addr1 = e.AppArea.DiContent[0] + (e.AppArea.DiContent[1] << 8);
-                        byte[] fa = new byte[6];
+                        int stateTaskId = e.AppArea.DiContent[0] + (e.AppArea.DiContent[1] << 8);
+                        byte[] nodeAddr = new byte[6];
 
-                        for (int i = 0; i < fa.Length; i++)
+                        for (int i = 0; i < nodeAddr.Length; i++)
                         {
-                            fa[i] = e.AppArea.DiContent[7 - i];
+                            nodeAddr[i] = e.AppArea.DiContent[7 - i];
                         }
                         
                         bool regState=e.AppArea.DiContent[8] != 0;
@@ -197,11 +197,11 @@ namespace SimulatedConcentrator
                             {
                                 if (nt == null || !nt.IsTaskWorking) continue;//没被执行且没开始
                           
-                                if (nt.CompareSequenceNum(addr1) && UsefullFuncClass.InquireByteArrayIsExsit(fa, nt.Meter.Address, 0, 0))
+                                if (nt.CompareSequenceNum(stateTaskId) && UsefullFuncClass.InquireByteArrayIsExsit(nodeAddr, nt.Meter.Address, 0, 0))
                                 {
                                     find = true;
-                                    string str1 = UsefullFuncClass.byteToHexString(_data);
-                                    HandleReceiveTask(nt, dt, true, null, str1);
+                                    string sRecv = UsefullFuncClass.byteToHexString(_data);
+                                    HandleReceiveTask(nt, dt, true, null, sRecv);
                                     break;
                                 }
                             }
@@ -212,8 +212,8 @@ namespace SimulatedConcentrator
 
                         recordLog.ShowSave(_data, title+" Timer", ShowAndSave.Option.Receive, dt.Ticks);
 
-                        Entity3762_SouthNew endata1 = new Entity3762_SouthNew(Entity3762_SouthNew.ApplicationArea.DiType.AFN06H, null, null, false, sequenceNum, 0x100);
-                        Send(endata1.Data, 0, "r_Timer", ShowAndSave.Option.Send);                        
+                        Entity3762_SouthNew endata = new Entity3762_SouthNew(Entity3762_SouthNew.ApplicationArea.DiType.AFN06H, null, null, false, sequenceNum, 0x100);
+                        Send(endata.Data, 0, "r_Timer", ShowAndSave.Option.Send);                        
                         break;
 
                     case Entity3762_SouthNew.ApplicationArea.DiType.AFN03H_F2:

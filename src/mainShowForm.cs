@@ -1243,7 +1243,7 @@ namespace SimulatedConcentrator
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "mainShowForm";
             this.Text = "模拟集中器_V1.16";
-            this.Shown += new System.EventHandler(this.mainShowForm_Load);
+            this.Shown += new System.EventHandler(this.mainShowForm_Shown);
             this.netTestMain_tabControl.ResumeLayout(false);
             this.netTestSet_tabPage.ResumeLayout(false);
             this.groupBox5.ResumeLayout(false);
@@ -1446,7 +1446,7 @@ namespace SimulatedConcentrator
 
 
 
-        private void mainShowForm_Load(object sender, EventArgs e)
+        private void mainShowForm_Shown(object sender, EventArgs e)
         {
             VariableInit();
 
@@ -1893,8 +1893,7 @@ namespace SimulatedConcentrator
                         netTestClass = new NetTest_GDW_READ(netTestSerialPortSet.portSet.port, recordLog);
                     }
                     netTestClass.activeStop += netTestClass_activeStop;
-                    bool tes = netTestClass.Start(this, netTestSettingFilePath);
-                    if (tes)
+                    if (netTestClass.Start(this, netTestSettingFilePath))
                     {
                         this.netTestStart_button.Text = "停止测试";
                     }
@@ -1905,8 +1904,7 @@ namespace SimulatedConcentrator
                 }
                 else
                 {
-                    bool flag = netTestClass.Stop(false);
-                    if (flag)
+                    if (netTestClass.Stop(false))
                     {
                         netTestClass = null;
                         netTestStart_button.Text = "开始测试";
@@ -1951,7 +1949,7 @@ namespace SimulatedConcentrator
                 NetTestSaveSettings();
             }
             UniversalProject.Ini mIni = new UniversalProject.Ini(netTestSettingFilePath);
-            mIni.Write("日志文件", "文件存储路径", Path.GetDirectoryName(this.netTestSettingFilePath) + @"\模拟集中器测试报告\");
+            mIni.Write(NetTestKeyValue.section_LogFile, NetTestKeyValue.logFile, Path.GetDirectoryName(this.netTestSettingFilePath) + NetTest.directoryName);
             flag = true;
             return flag;
         }
@@ -2137,16 +2135,16 @@ namespace SimulatedConcentrator
             netTestDataUnit_checkedListBox.CheckedItems.CopyTo(strTemps, 0);
             foreach (var strTemp in strTemps)
             {
-                bool flag = true;
+                bool isCustom = true;
                 for (int i = 0; i < netTestDataUnitDefault.Length; i++)
                 {
                     if (strTemp == netTestDataUnitDefault[i])
                     {
-                        flag = false;
+                        isCustom = false;
                         break;
                     }
                 }
-                if (flag)
+                if (isCustom)
                 {
                     netTestDataUnit_checkedListBox.Items.Remove(strTemp);
                 }
