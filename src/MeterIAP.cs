@@ -50,28 +50,28 @@ namespace SimulatedConcentrator
             int i = 0;
 
             MeterShowInfo.serialNum = new DataGridViewCreatColumnType(i++, "序号", 54, 0, false, true, "SerialNum");
-            MeterOfConcentrator.DataGridViewRow_Init(MeterOfConcentrator.MeterShowInfo.serialNum, sheetName, CellStyle);
+            MeterOfConcentrator.DataGridViewColumn_Init(MeterOfConcentrator.MeterShowInfo.serialNum, sheetName, CellStyle);
 
             MeterShowInfo.address = new DataGridViewCreatColumnType(i++, "地址", 80, 0, false, true, "Address");
-            MeterOfConcentrator.DataGridViewRow_Init(MeterOfConcentrator.MeterShowInfo.address, sheetName, CellStyle);
+            MeterOfConcentrator.DataGridViewColumn_Init(MeterOfConcentrator.MeterShowInfo.address, sheetName, CellStyle);
 
             MeterShowInfo.sendNum = new DataGridViewCreatColumnType(i++, "升级前版本", 100, 0, false, true, "BeforeVer");
-            MeterOfConcentrator.DataGridViewRow_Init(MeterOfConcentrator.MeterShowInfo.sendNum, sheetName, CellStyle);
+            MeterOfConcentrator.DataGridViewColumn_Init(MeterOfConcentrator.MeterShowInfo.sendNum, sheetName, CellStyle);
 
             MeterShowInfo.recvNum = new DataGridViewCreatColumnType(i++, "升级后版本", 100, 0, false, true, "AfterVer");
-            MeterOfConcentrator.DataGridViewRow_Init(MeterOfConcentrator.MeterShowInfo.recvNum, sheetName, CellStyle);
+            MeterOfConcentrator.DataGridViewColumn_Init(MeterOfConcentrator.MeterShowInfo.recvNum, sheetName, CellStyle);
 
             MeterShowInfo.lastCommunicationTime = new DataGridViewCreatColumnType(i++, "升级时间", 85, 0, false, true, "UpdateTime");
-            MeterOfConcentrator.DataGridViewRow_Init(MeterOfConcentrator.MeterShowInfo.lastCommunicationTime, sheetName, CellStyle);
+            MeterOfConcentrator.DataGridViewColumn_Init(MeterOfConcentrator.MeterShowInfo.lastCommunicationTime, sheetName, CellStyle);
 
             MeterShowInfo.usedMaxTime = new DataGridViewCreatColumnType(i++, "角色", 60, 0, false, true, "Role");
-            MeterOfConcentrator.DataGridViewRow_Init(MeterOfConcentrator.MeterShowInfo.usedMaxTime, sheetName, CellStyle);
+            MeterOfConcentrator.DataGridViewColumn_Init(MeterOfConcentrator.MeterShowInfo.usedMaxTime, sheetName, CellStyle);
 
             MeterShowInfo.usedMinTime = new DataGridViewCreatColumnType(i++, "层级", 50, 0, false, true, "Level");
-            MeterOfConcentrator.DataGridViewRow_Init(MeterOfConcentrator.MeterShowInfo.usedMinTime, sheetName, CellStyle);
+            MeterOfConcentrator.DataGridViewColumn_Init(MeterOfConcentrator.MeterShowInfo.usedMinTime, sheetName, CellStyle);
 
             MeterShowInfo.tei = new DataGridViewCreatColumnType(i++, "TEI", 54, 0, false, true, "Tei");
-            MeterOfConcentrator.DataGridViewRow_Init(MeterOfConcentrator.MeterShowInfo.tei, sheetName, CellStyle);
+            MeterOfConcentrator.DataGridViewColumn_Init(MeterOfConcentrator.MeterShowInfo.tei, sheetName, CellStyle);
 
             StatisticShow.ResumeLayout();
         }

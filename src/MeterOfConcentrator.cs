@@ -122,35 +122,35 @@ namespace SimulatedConcentrator
             //创建数据显示列表
             int serialIndex = 0;//连续Index
             MeterShowInfo.serialNum = new DataGridViewCreatColumnType(serialIndex++, "序号", 54, 0, false, true, "SerialNum");  //37
-            DataGridViewRow_Init(MeterShowInfo.serialNum, sheetName, xDGVColumnCellStyle );//创建
+            DataGridViewColumn_Init(MeterShowInfo.serialNum, sheetName, xDGVColumnCellStyle );//创建
             MeterShowInfo.address = new DataGridViewCreatColumnType(serialIndex++, "地址", 80, 0, false, true, "Address");//105
-            DataGridViewRow_Init(MeterShowInfo.address, sheetName, xDGVColumnCellStyle);//创建   	
+            DataGridViewColumn_Init(MeterShowInfo.address, sheetName, xDGVColumnCellStyle);//创建   	
             MeterShowInfo.sendNum = new DataGridViewCreatColumnType(serialIndex++, "发送次数", 65, 0, false, true, "SendNum");//115
-            DataGridViewRow_Init(MeterShowInfo.sendNum, sheetName, xDGVColumnCellStyle);//创建
+            DataGridViewColumn_Init(MeterShowInfo.sendNum, sheetName, xDGVColumnCellStyle);//创建
             MeterShowInfo.recvNum = new DataGridViewCreatColumnType(serialIndex++, "接收次数", 65, 0, false, true, "RecvNum");//115
-            DataGridViewRow_Init(MeterShowInfo.recvNum, sheetName, xDGVColumnCellStyle);//创建
+            DataGridViewColumn_Init(MeterShowInfo.recvNum, sheetName, xDGVColumnCellStyle);//创建
             MeterShowInfo.lastCommunicationTime = new DataGridViewCreatColumnType(serialIndex++, "最后通信时间", 85, 0, false, true, "LastReadTime");//115
-            DataGridViewRow_Init(MeterShowInfo.lastCommunicationTime, sheetName, xDGVColumnCellStyle);//创建
+            DataGridViewColumn_Init(MeterShowInfo.lastCommunicationTime, sheetName, xDGVColumnCellStyle);//创建
             MeterShowInfo.successRate = new DataGridViewCreatColumnType(serialIndex++, "成功率", 50, 0, false, true, "successRate");//80
-            DataGridViewRow_Init(MeterShowInfo.successRate, sheetName, xDGVColumnCellStyle);//创建
+            DataGridViewColumn_Init(MeterShowInfo.successRate, sheetName, xDGVColumnCellStyle);//创建
             MeterShowInfo.avgTime = new DataGridViewCreatColumnType(serialIndex++, "平均耗时", 65, 0, false, true, "avgTime");//75
-            DataGridViewRow_Init(MeterShowInfo.avgTime, sheetName, xDGVColumnCellStyle );//创建
+            DataGridViewColumn_Init(MeterShowInfo.avgTime, sheetName, xDGVColumnCellStyle );//创建
             MeterShowInfo.usedMaxTime = new DataGridViewCreatColumnType(serialIndex++, "最长耗时", 65, 0, false, true, "MaxTime");//75
-            DataGridViewRow_Init(MeterShowInfo.usedMaxTime, sheetName, xDGVColumnCellStyle );//创建
+            DataGridViewColumn_Init(MeterShowInfo.usedMaxTime, sheetName, xDGVColumnCellStyle );//创建
             MeterShowInfo.usedMinTime = new DataGridViewCreatColumnType(serialIndex++, "最短耗时", 65, 0, false, true, "MinTime");//75
-            DataGridViewRow_Init(MeterShowInfo.usedMinTime, sheetName, xDGVColumnCellStyle );//创建
+            DataGridViewColumn_Init(MeterShowInfo.usedMinTime, sheetName, xDGVColumnCellStyle );//创建
             MeterShowInfo.avgLvl = new DataGridViewCreatColumnType(serialIndex++, "平均层级", 85, 0, false, true, "Avglvl");//85
-            DataGridViewRow_Init(MeterShowInfo.avgLvl, sheetName, xDGVColumnCellStyle );//创建
+            DataGridViewColumn_Init(MeterShowInfo.avgLvl, sheetName, xDGVColumnCellStyle );//创建
             MeterShowInfo.maxLvl = new DataGridViewCreatColumnType(serialIndex++, "最大层级", 85, 0, false, true, "Maxlvl");//85
-            DataGridViewRow_Init(MeterShowInfo.maxLvl, sheetName, xDGVColumnCellStyle );//创建
+            DataGridViewColumn_Init(MeterShowInfo.maxLvl, sheetName, xDGVColumnCellStyle );//创建
             MeterShowInfo.minLvl = new DataGridViewCreatColumnType(serialIndex++, "最小层级", 85, 0, false, true, "Minlvl");//85
-            DataGridViewRow_Init(MeterShowInfo.minLvl, sheetName, xDGVColumnCellStyle );//创建
+            DataGridViewColumn_Init(MeterShowInfo.minLvl, sheetName, xDGVColumnCellStyle );//创建
             MeterShowInfo.eventCounter = new DataGridViewCreatColumnType(serialIndex++, "事件次数", 65, 0, false, true, "EventCounter");//85
-            DataGridViewRow_Init(MeterShowInfo.eventCounter, sheetName, xDGVColumnCellStyle );//创建
+            DataGridViewColumn_Init(MeterShowInfo.eventCounter, sheetName, xDGVColumnCellStyle );//创建
             MeterShowInfo.phaseInfo = new DataGridViewCreatColumnType(serialIndex++, "相位", 35, 0, false, true, "PhaseInfo");// 85
-            DataGridViewRow_Init(MeterShowInfo.phaseInfo, sheetName, xDGVColumnCellStyle );//创建
+            DataGridViewColumn_Init(MeterShowInfo.phaseInfo, sheetName, xDGVColumnCellStyle );//创建
             MeterShowInfo.tei = new DataGridViewCreatColumnType(serialIndex++, "TEI", 54, 0, false, true, "Tei");// 85
-            DataGridViewRow_Init(MeterShowInfo.tei, sheetName, xDGVColumnCellStyle );//创建
+            DataGridViewColumn_Init(MeterShowInfo.tei, sheetName, xDGVColumnCellStyle );//创建
 
             StatisticShow.ResumeLayout();
         }
@@ -218,16 +218,16 @@ namespace SimulatedConcentrator
             }
             if (result.Count == 0)//解决个别单元失败的问题，在所有单元发送一次后，开始处理轮询失败单元；
             {
-                bool flag = false;
+                bool isUnpaused = false;
                 foreach (var item in dataUnitList)//解除未成功的暂停采集值
                 {
                     if (item.IsPauseRead && !item.IsDone && !item.IsRoundFreezing)
                     {
                         item.IsPauseRead = false;
-                        flag = true;
+                        isUnpaused = true;
                     }
                 }
-                if (flag)
+                if (isUnpaused)
                 {
                     result.AddRange(GetDataToRead());
                 }
@@ -432,7 +432,7 @@ namespace SimulatedConcentrator
             }
             meterSheet.insertRowToExcelSheet(sheetName, title, excelData, false);
         }
-        protected static void DataGridViewRow_Init(DataGridViewCreatColumnType _data, string _name, DataGridViewCellStyle xDGVColumnCellStyle )
+        protected static void DataGridViewColumn_Init(DataGridViewCreatColumnType _data, string _name, DataGridViewCellStyle xDGVColumnCellStyle )
         {
             StatisticShow.RowTemplate.Height = 27;
             //设置列属性
@@ -723,7 +723,7 @@ namespace SimulatedConcentrator
             private int roundCounter;
             private TimeSpan maxTime;
             private TimeSpan minTime;
-            private DateTime lastReadTime = new DateTime(2014, 4, 2, 8, 0, 0);
+            private DateTime lastReadTime = dateTimeDefault;
             public StatisticInfo()
             {
                 SendNum = 0;
@@ -783,7 +783,7 @@ namespace SimulatedConcentrator
                 {
                     if (SendNum != 0)
                     {
-                        return ((double)RecvNum / (double)SendNum).ToString("P2");
+                        return ((double)RecvNum / SendNum).ToString("P2");
                     }
                     return "0%";
                 }
@@ -816,7 +816,7 @@ namespace SimulatedConcentrator
                 {
                     if (RecvNum != 0)
                     {
-                        return ((double)All_lvl / (double)roundCounter).ToString("F1");
+                        return ((double)All_lvl / roundCounter).ToString("F1");
                     }
                     return "0";
                 }

@@ -19,9 +19,9 @@ namespace SimulatedConcentrator
         /// </summary>
         protected const int numIntInit = 61439;
         protected const int sequenceNumInit = 256;
-        protected int sequenceNum = 256;
+        protected int sequenceNum = sequenceNumInit;
         public static int timeoutMax = 60500;
-        protected int numInt = 61439;
+        protected int numInt = numIntInit;
 
         protected bool isTaskWorking = false;
 
@@ -71,10 +71,8 @@ namespace SimulatedConcentrator
 
         protected int GetWaiTimeInterval()
         {
-            int interval = 0;
-            int i = (int)(mTimer.GetTime() * 1000);
-            interval = timeoutMax > i ? (timeoutMax - i) : 1;
-            return interval;
+            int elapsedMs = (int)(mTimer.GetTime() * 1000);
+            return timeoutMax > elapsedMs ? (timeoutMax - elapsedMs) : 1;
         }
         public void TimerReset()
         {
@@ -116,8 +114,7 @@ namespace SimulatedConcentrator
                 }
                 else
                 {
-                    long l = mTimer.GetTimeTicks();
-                    timeElapsed = new TimeSpan(l);
+                    timeElapsed = new TimeSpan(mTimer.GetTimeTicks());
                     meter.SetRRCinfo(communicateType, commLevelUp, commLevelDown);
                 }
                 meter.SetStopInfo(timeElapsed, _dtTemp, _isTimeout, _phaseInfo);
@@ -182,17 +179,17 @@ namespace SimulatedConcentrator
             }
             if (!isIn)
             {
-                bool isFinishTure = false;
+                bool isUnpaused = false;
                 foreach (MeterOfConcentrator meterItem in meterList)
                 {
                     if (meterItem.IsPauseRead && !meterItem.AllFinish)
                     {
                         meterItem.IsPauseRead = false;
-                        isFinishTure = true;
+                        isUnpaused = true;
                     }
                 }
 
-                if (isFinishTure)
+                if (isUnpaused)
                     isIn = StartTaskByMeterList(meterList, _isDayFreezeTime);
 
             }
@@ -201,10 +198,9 @@ namespace SimulatedConcentrator
 
         internal byte[] Start(DateTime _dtTemp, NetTest.TestType _tType, bool _isDayFreezeTime = true)
         {
-            byte[] receive = null;
-            receive = ReadMeterByte();
+            byte[] sendBuffer = ReadMeterByte();
             mTimer.Reset();
-            return receive;
+            return sendBuffer;
         }
 
         protected virtual byte[] ReadMeterByte()
@@ -267,9 +263,9 @@ namespace SimulatedConcentrator
 
         internal override bool CompareSequenceNum(int _id)
         {
-            int o = numInt;
-            Interlocked.CompareExchange(ref o, 61166, _id);
-            return o == 61166 ? true : false;
+            int taskNum = numInt;
+            Interlocked.CompareExchange(ref taskNum, 61166, _id);
+            return taskNum == 61166 ? true : false;
         }
 
         protected override byte[] ReadMeterByte()

@@ -455,8 +455,8 @@ namespace SimulatedConcentrator
                     {
                         if (!isDayFreezeOver)
                         {
-                            bool tmp = true;
-                            UpdateRoundTotalStatistic(DateTime.Now, ref tmp, false);
+                            bool isWorking = true;
+                            UpdateRoundTotalStatistic(DateTime.Now, ref isWorking, false);
                         }
                         _result = true;
                     }
