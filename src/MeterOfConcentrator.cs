@@ -297,7 +297,7 @@ namespace SimulatedConcentrator
         public bool ReturnFinishSignByReceiveData(byte[] _data, bool _isGDW = true)
         {
             bool result = false;
-            List<ProtocolReceiveClass.DataAnalysisResult> dars = ProtocolReceiveClass.AnalysisByteArray(_data, ProtocolReceiveClass.FrameType.DT645);//92数据均为645帧
+            List<ProtocolReceiveClass.DataAnalysisResult> dars = ProtocolReceiveClass.AnalysisByteArray(_data, ProtocolReceiveClass.FrameType.Frame645);//92数据均为645帧
             for (int j = 0; j < dars.Count; j++)
             {
                 for (int i = 0; i < dataUnitListSend.Count; i++)
@@ -581,7 +581,7 @@ namespace SimulatedConcentrator
                         Entity645.DataArea dataArea = new Entity645.DataArea((byte[])dataSign, null, null, null);
                         Entity645 frame645 = new Entity645(controlArea, dataArea, _address, 0, false);
                         dataRead = frame645.Data;
-                        dataUnitType = ProtocolReceiveClass.FrameType.DT645;
+                        dataUnitType = ProtocolReceiveClass.FrameType.Frame645;
                         break;
                     case "JQ97":
                         Entity97 frame97 = new Entity97(Entity97.TypeOf97.Read, _address, parts[1], null, false, 0);
@@ -689,7 +689,7 @@ namespace SimulatedConcentrator
                                 isDone = true;
                             }
                             break;
-                        case ProtocolReceiveClass.FrameType.DT645:
+                        case ProtocolReceiveClass.FrameType.Frame645:
                             Entity645 frame645 = new Entity645(_data);
                             if (frame645.controlArea.slaveResponse)
                             {

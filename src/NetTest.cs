@@ -305,7 +305,7 @@ namespace SimulatedConcentrator
             filePathExcel = filePath + ".xlsx";
             filePathAccess = filePath + ".accdb";
             recordLog.CreatNewLogFile(filePath + ".txt");
-            recordLog.ShowSave("创建日志文件：" + filePath + ".txt", stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+            recordLog.ShowSave("创建日志文件：" + filePath + ".txt", stringInfo, ShowAndSave.Option.SaveAndShow, 0, false, true, true);
 
             UniversalProject.Ini _ini = new UniversalProject.Ini(filePath + ".ini");
             string _addPath = _ini.ReadValue("文件存储路径", "表地址");
@@ -323,7 +323,7 @@ namespace SimulatedConcentrator
                 infoExcel = new MyExcel();
                 infoExcel.CreatExcel(filePathExcel, true);
                 infoExcel.UpdateConnectionStr(filePathExcel);
-                recordLog.ShowSave("创建统计Excel文件:" + filePathExcel, stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+                recordLog.ShowSave("创建统计Excel文件:" + filePathExcel, stringInfo, ShowAndSave.Option.SaveAndShow, 0, false, true, true);
 
                 if (this is NetTest_IAP)
                 {
@@ -332,10 +332,10 @@ namespace SimulatedConcentrator
                 else
                 {
                     RoundOfConcentrator.CreatExcelTitle(infoExcel);
-                    recordLog.ShowSave("创建Excel Round sheet成功", stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+                    recordLog.ShowSave("创建Excel Round sheet成功", stringInfo, ShowAndSave.Option.SaveAndShow, 0, false, true, true);
                 }
                 MeterOfConcentrator.CreatExcelTitle(infoExcel);
-                recordLog.ShowSave("创建Excel Node sheet成功", stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+                recordLog.ShowSave("创建Excel Node sheet成功", stringInfo, ShowAndSave.Option.SaveAndShow, 0, false, true, true);
 
                 _isReady = true;
             });
@@ -419,7 +419,7 @@ namespace SimulatedConcentrator
             roundNum = (int)main.netTestMaxRoundNums_numericUpDown.Value;
             DateTime _sTime = DateTime.Now;
             CreatSaveAndShowInfoList(_filePath);
-            recordLog.ShowSave((DateTime.Now - _sTime).Milliseconds.ToString(), "time", ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+            recordLog.ShowSave((DateTime.Now - _sTime).Milliseconds.ToString(), "time", ShowAndSave.Option.SaveAndShow, 0, false, true, true);
             if (CreatMeterList(main.netTestMeterAddress_checkedListBox))
             {
                 //获取控制选项
@@ -449,7 +449,7 @@ namespace SimulatedConcentrator
                 });
                 rxThread.Start();
 
-                recordLog.ShowSave("测试开始！", stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+                recordLog.ShowSave("测试开始！", stringInfo, ShowAndSave.Option.SaveAndShow, 0, false, true, true);
 
                 if (firstRoundRst)
                     nextTestState = NetTestState.Reset;
@@ -494,7 +494,7 @@ namespace SimulatedConcentrator
             Thread _waitEnd = new Thread(delegate ()
             {
                 Thread.Sleep(interval_1s);
-                recordLog.ShowSave("强制结束任务", stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+                recordLog.ShowSave("强制结束任务", stringInfo, ShowAndSave.Option.SaveAndShow, 0, false, true, true);
                 isWorking = false;
             });
             if (isWorking && _waitEnd.ThreadState == System.Threading.ThreadState.Unstarted)
@@ -544,7 +544,7 @@ namespace SimulatedConcentrator
                 else
                 {
                     NetTestUpdateExcelTable_COM(filePathExcel);
-                    recordLog.ShowSave("转换完成", stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+                    recordLog.ShowSave("转换完成", stringInfo, ShowAndSave.Option.SaveAndShow, 0, false, true, true);
                 }
 
                 _result = true;
@@ -608,20 +608,20 @@ namespace SimulatedConcentrator
                             Array.Copy(_rxResult.data, _byteRecv, _rxResult.data.Length);
                             _type = _rxResult.fType;
 
-                            if (_type != ProtocolReceiveClass.FrameType.GB_698
-                                && _type != ProtocolReceiveClass.FrameType.GB_3761)
+                            if (_type != ProtocolReceiveClass.FrameType.Frame3762
+                                && _type != ProtocolReceiveClass.FrameType.Frame3761)
                             {
                                 if (recordLog != null)
                                 {
-                                    recordLog.ShowSave(_byteRecv, _type.ToString(), ShowAndSave.Option.SaveAndAddToRxTx, 0, false, true, true);
+                                    recordLog.ShowSave(_byteRecv, _type.ToString(), ShowAndSave.Option.SaveAndShow, 0, false, true, true);
                                 }
                             }
                             else
                             {
                                 switch (_type)
                                 {
-                                    case ProtocolReceiveClass.FrameType.GB_698:
-                                    case ProtocolReceiveClass.FrameType.GB_3761:
+                                    case ProtocolReceiveClass.FrameType.Frame3762:
+                                    case ProtocolReceiveClass.FrameType.Frame3761:
 
                                         Handle3762Frame(_byteRecv);
                                         break;
@@ -647,7 +647,7 @@ namespace SimulatedConcentrator
                         _sError = string.Format("[{0}:{1}(Line={2})]", _frame.GetMethod().DeclaringType.FullName,
                              _frame.GetMethod().Name, _frame.GetFileLineNumber());
                     }
-                    recordLog.ShowSave(ex.Message + " | " + _sError, "Err", ShowAndSave.Option.SaveAndShowErr, 0, false, true, true);
+                    recordLog.ShowSave(ex.Message + " | " + _sError, "Err", ShowAndSave.Option.ERROR, 0, false, true, true);
 
                     rxMutex.ReleaseMutex();
                 }
@@ -748,7 +748,7 @@ namespace SimulatedConcentrator
                 roundStatistic.TheEndTime += new EventHandler(roundStatistic_TheEndTime);
             }
 
-            recordLog.ShowSave("第 " + roundNumCount + " 轮开始测试", stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+            recordLog.ShowSave("第 " + roundNumCount + " 轮开始测试", stringInfo, ShowAndSave.Option.SaveAndShow, 0, false, true, true);
             //置位设置表地址个数
             meterNumCount = 0;
             receiveCount = 0;
@@ -763,7 +763,7 @@ namespace SimulatedConcentrator
         {
             spConnect.Pause(false);
             netTestState = NetTestState.Pause;
-            Send(CreatSendData(NetTestState.Pause), interval_5s, "Pause", ShowAndSave.Option.SaveAndSave);
+            Send(CreatSendData(NetTestState.Pause), interval_5s, "Pause", ShowAndSave.Option.SaveAndShow);
             return 0;
         }
 
@@ -835,7 +835,7 @@ namespace SimulatedConcentrator
             else
             {
                 netTestState = NetTestState.ClearArchives;
-                Send(CreatSendData(netTestState), interval_5s, "Clear Archives", ShowAndSave.Option.SaveAndSave);
+                Send(CreatSendData(netTestState), interval_5s, "Clear Archives", ShowAndSave.Option.SaveAndShow);
             }
             return 0;
         }
@@ -846,7 +846,7 @@ namespace SimulatedConcentrator
         {
             netTestState = NetTestState.ClearTask;
 
-            Send(CreatSendData(netTestState), interval_5s, "Clear Task", ShowAndSave.Option.SaveAndSave);
+            Send(CreatSendData(netTestState), interval_5s, "Clear Task", ShowAndSave.Option.SaveAndShow);
             return 0;
         }
         /// <summary>
@@ -857,7 +857,7 @@ namespace SimulatedConcentrator
             if (firstRoundRst)
             {
                 netTestState = NetTestState.Reset;
-                Send(CreatSendData(netTestState), interval_5s, "Reset", ShowAndSave.Option.SaveAndSave);
+                Send(CreatSendData(netTestState), interval_5s, "Reset", ShowAndSave.Option.SaveAndShow);
             }
             else
             {
@@ -868,7 +868,7 @@ namespace SimulatedConcentrator
         protected int ReStartFunction()
         {
             netTestState = NetTestState.Route_Tx;
-            Send(CreatSendData(NetTestState.ReStart), interval_5s, txTestTaskNum + " ReStart Route", ShowAndSave.Option.SaveAndSave);
+            Send(CreatSendData(NetTestState.ReStart), interval_5s, txTestTaskNum + " ReStart Route", ShowAndSave.Option.SaveAndShow);
             MeterOfConcentrator.UpdateTimerStart();
             return 0;
         }
@@ -876,7 +876,7 @@ namespace SimulatedConcentrator
         {
             netTestState = NetTestState.ReadMeter;
             Entity7E _e7E = new Entity7E(Entity7E.Type.SetStruct, Entity7E.PIB_Name.RrcMode, (byte)1);
-            Send(_e7E.Data, interval_100ms, "Set RRC mode", ShowAndSave.Option.SaveAndSave);
+            Send(_e7E.Data, interval_100ms, "Set RRC mode", ShowAndSave.Option.SaveAndShow);
         }
         /// <summary>
         /// 发送添加汇总地址单播报文
@@ -884,7 +884,7 @@ namespace SimulatedConcentrator
         protected int AddBaseNodeAddressFunction()
         {
             netTestState = NetTestState.A_CCOAddr;
-            Send(CreatSendData(netTestState), interval_5s, "Add CCO Address", ShowAndSave.Option.SaveAndSave);
+            Send(CreatSendData(netTestState), interval_5s, "Add CCO Address", ShowAndSave.Option.SaveAndShow);
             return 0;
         }
         /// <summary>
@@ -892,7 +892,7 @@ namespace SimulatedConcentrator
         /// </summary>
         protected int SendTimeToCCO()
         {
-            Send(CreatSendData(NetTestState.Timer), interval_500ms, "Send Time", ShowAndSave.Option.SaveAndSave);
+            Send(CreatSendData(NetTestState.Timer), interval_500ms, "Send Time", ShowAndSave.Option.SaveAndShow);
             if (isChangeHostAddress)
             {
                 netTestState = NetTestState.A_CCOAddr;
@@ -977,7 +977,7 @@ namespace SimulatedConcentrator
                 netTestState = NetTestState.A_MeterAddr;
 
                 //发送至CCO
-                Send(CreatSendData(netTestState, _tempOfAddr.ToArray()), interval_5s, "Add " + (_tempOfAddr.Count / 6).ToString() + " address", ShowAndSave.Option.SaveAndSave);
+                Send(CreatSendData(netTestState, _tempOfAddr.ToArray()), interval_5s, "Add " + (_tempOfAddr.Count / 6).ToString() + " address", ShowAndSave.Option.SaveAndShow);
             }
             return 0;
         }
@@ -992,7 +992,7 @@ namespace SimulatedConcentrator
                 Entity3762.InfoAreaDown _infoDown = new Entity3762.InfoAreaDown(false, 256, false, 0, 0, true, false, false, 0, 0);
                 _appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F2, 0);
                 Entity3762 _e3762 = new Entity3762(_infoDown, _appArea);
-                Send(_e3762.Data, 0, "禁止从节点事件上报", ShowAndSave.Option.SaveAndSave);
+                Send(_e3762.Data, 0, "禁止从节点事件上报", ShowAndSave.Option.SaveAndShow);
                 return 0;
             }
 
@@ -1022,7 +1022,7 @@ namespace SimulatedConcentrator
                 Entity3762.InfoAreaDown _infoDown = new Entity3762.InfoAreaDown(false, 256, false, 0, 0, true, false, false, 0, 0);
                 _appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN10H_F21, _meterStartNodeNum);
                 Entity3762 _e3762 = new Entity3762(_infoDown, _appArea);
-                Send(_e3762.Data, interval_5s, meterNumCount.ToString(), ShowAndSave.Option.SaveAndSave);
+                Send(_e3762.Data, interval_5s, meterNumCount.ToString(), ShowAndSave.Option.SaveAndShow);
             }
             else
             {
@@ -1061,7 +1061,7 @@ namespace SimulatedConcentrator
                 Entity3762.InfoAreaDown _infoDown = new Entity3762.InfoAreaDown(false, 256, false, 0, 0, true, false, false, 0, 0);
                 _appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F2, 0);
                 Entity3762 _e3762 = new Entity3762(_infoDown, _appArea);
-                Send(_e3762.Data, 0, "禁止从节点事件上报", ShowAndSave.Option.SaveAndSave);
+                Send(_e3762.Data, 0, "禁止从节点事件上报", ShowAndSave.Option.SaveAndShow);
             }
             return _isReady ? 0 : -1;
         }
@@ -1073,7 +1073,7 @@ namespace SimulatedConcentrator
             Entity3762.DT10H_F21 _dt10_F21 = _e3762.appArea.DataUnitObj as Entity3762.DT10H_F21;
             string _sOffline = string.Empty;
             assoc_num = _dt10_F21.NodeNumTotal - 1;
-            recordLog.ShowSave("sta had associated: " + assoc_num.ToString(), "online", ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+            recordLog.ShowSave("sta had associated: " + assoc_num.ToString(), "online", ShowAndSave.Option.SaveAndShow, 0, false, true, true);
 
             for (int i = 0; i < _dt10_F21.NodeList.Count; i++)
             {
@@ -1142,7 +1142,7 @@ namespace SimulatedConcentrator
             }
 
 
-            recordLog.ShowSave(_sOffline, "offline", ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+            recordLog.ShowSave(_sOffline, "offline", ShowAndSave.Option.SaveAndShow, 0, false, true, true);
             if (_dt10_F21.NodeNum == addMeterLast)
             {
                 ControlTimerStart(interval_1ms);
@@ -1191,7 +1191,7 @@ namespace SimulatedConcentrator
 
                 txTestTaskNum = _taskOfSend.NumString;
 
-                Send(_sendBuffer, interval_100ms, _taskOfSend.NumString + " Start" + _taskOfSend.TimeoutInterval.ToString(), ShowAndSave.Option.AddToRxTx, _timeOfSend.Ticks);
+                Send(_sendBuffer, interval_100ms, _taskOfSend.NumString + " Start" + _taskOfSend.TimeoutInterval.ToString(), ShowAndSave.Option.Send, _timeOfSend.Ticks);
             }
             return _result;
         }
@@ -1252,7 +1252,7 @@ namespace SimulatedConcentrator
         protected int IdleFunction()
         {
             controlTimer.Stop();
-            recordLog.ShowSave("进入Idle", "info", ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+            recordLog.ShowSave("进入Idle", "info", ShowAndSave.Option.SaveAndShow, 0, false, true, true);
             return 0;
         }
         #endregion
@@ -1330,7 +1330,7 @@ namespace SimulatedConcentrator
                 {
                     _sRecv = "timeout and no packet receive";
                 }
-                _option = ShowAndSave.Option.SaveAndAddToRxTx;
+                _option = ShowAndSave.Option.SaveAndShow;
             }
             else
             {
@@ -1349,7 +1349,7 @@ namespace SimulatedConcentrator
             //南网收到回复后向集中器发送确认报文
             if (!_timeout && !string.IsNullOrEmpty(_sRecv) && this is NetTest_NDW)
             {
-                Send(CreatSendData(NetTestState.Confirm, new byte[] { (byte)_seq }), 0, _task.NumString + " Confirm", ShowAndSave.Option.SaveAndSave);
+                Send(CreatSendData(NetTestState.Confirm, new byte[] { (byte)_seq }), 0, _task.NumString + " Confirm", ShowAndSave.Option.SaveAndShow);
             }
 
             RoundRxHandle(_task, _timeout, ref isWorking, _timeOfTimeout, _isTotalReceive);
@@ -1402,7 +1402,7 @@ namespace SimulatedConcentrator
             //等待任务线程结束
             Thread _waitEnd = new Thread(() =>
             {
-                recordLog.ShowSave("强制结束任务，休眠1s", stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+                recordLog.ShowSave("强制结束任务，休眠1s", stringInfo, ShowAndSave.Option.SaveAndShow, 0, false, true, true);
                 Thread.Sleep(interval_1s);
                 isWorking = false;
             });
@@ -1413,7 +1413,7 @@ namespace SimulatedConcentrator
             while (isWorking)
             {
                 recordLog.ShowSave(isWorking.ToString() + " " + _waitEnd.ThreadState.ToString(),
-                    stringInfo, ShowAndSave.Option.SaveAndSave, 0, false, true, true);
+                    stringInfo, ShowAndSave.Option.SaveAndShow, 0, false, true, true);
                 Thread.Sleep(interval_500ms * 3);
                 System.Windows.Forms.Application.DoEvents();
             }
@@ -1485,7 +1485,7 @@ namespace SimulatedConcentrator
         /// <param name="_info">发送后显示的报文信息</param>
         /// <param name="_option"></param>
         /// <param name="_sTime"></param>
-        protected void Send(byte[] _data, int _interval, string _info, ShowAndSave.Option _option = ShowAndSave.Option.SaveAndSave, long _sTime = 0)
+        protected void Send(byte[] _data, int _interval, string _info, ShowAndSave.Option _option = ShowAndSave.Option.SaveAndShow, long _sTime = 0)
         {
             spConnect.Send(_data);
             if (_interval != 0)
@@ -1507,12 +1507,12 @@ namespace SimulatedConcentrator
         {
             Entity3762.InfoArea _info = new Entity3762.InfoAreaDown(false, 256, false, 0, 0, true, false, false, 0, 0);
             Entity3762.ApplicationArea _appArea = null;
-            Entity3762.ControlArea _conArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Down, Entity3762.ControlArea.CommunicationMode.CommunicationB);
+            Entity3762.ControlArea _conArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.Broadband);
             switch (_nts)
             {
                 case NetTestState.Pause:
                     _appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN12H_F2, null);
-                    _conArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.CommunicationB);
+                    _conArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.Broadband);
                     break;
                 case NetTestState.ClearArchives:
                     _appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN01H_F2, null);
@@ -1534,7 +1534,7 @@ namespace SimulatedConcentrator
                     break;
                 case NetTestState.Confirm:
                 case NetTestState.Route_Rx:
-                    _conArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.CommunicationB);
+                    _conArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.Broadband);
                     _info = new Entity3762.InfoAreaDown(false, _data[0], false, 0, 0, false, false, false, 0, 0);
                     _appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN00H_F1, null);
                     break;

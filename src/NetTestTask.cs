@@ -206,7 +206,7 @@ namespace SimulatedConcentrator
         protected virtual byte[] ReadMeterByte()
         {
             meter.SetStartInfo();
-            Model.Entity3762.ControlArea cArea = new Model.Entity3762.ControlArea(Model.Entity3762.ControlArea.ControlAreaType.Requset, Model.Entity3762.ControlArea.CommunicationMode.Routing);
+            Model.Entity3762.ControlArea cArea = new Model.Entity3762.ControlArea(Model.Entity3762.ControlArea.ControlAreaType.DownStart, Model.Entity3762.ControlArea.CommunicationMode.Broadband);
             Model.Entity3762.InfoArea iArea = new Model.Entity3762.InfoAreaDown(true,
                 sequenceNumInit, false, 0, 0, true, false, false, 0, 0, false, 0);
             sequenceNum = iArea.SequenceNum;
@@ -237,7 +237,7 @@ namespace SimulatedConcentrator
         protected override byte[] ReadMeterByte()
         {
             meter.SetStartInfo();
-            Model.Entity3762.ControlArea cArea = new Model.Entity3762.ControlArea(Model.Entity3762.ControlArea.ControlAreaType.Requset, Model.Entity3762.ControlArea.CommunicationMode.Routing);
+            Model.Entity3762.ControlArea cArea = new Model.Entity3762.ControlArea(Model.Entity3762.ControlArea.ControlAreaType.DownStart, Model.Entity3762.ControlArea.CommunicationMode.Broadband);
             Model.Entity3762.InfoArea iArea = new Model.Entity3762.InfoAreaDown(true,
                 sequenceNumInit, false, 0, 0, true, false, false, 0, 0, false, 0);
             sequenceNum = iArea.SequenceNum;
@@ -270,7 +270,7 @@ namespace SimulatedConcentrator
 
         protected override byte[] ReadMeterByte()
         {
-            Model.Entity3762_SouthNew.ApplicationArea apArea = new Model.Entity3762_SouthNew.ApplicationArea(Model.Entity3762_SouthNew.ApplicationArea.DiType.T01, new object[] { numInt, 3, 1, 60, sendData.Length, sendData }, sequenceNumInit, true);
+            Model.Entity3762_SouthNew.ApplicationArea apArea = new Model.Entity3762_SouthNew.ApplicationArea(Model.Entity3762_SouthNew.ApplicationArea.DiType.AFN02H_F1, new object[] { numInt, 3, 1, 60, sendData.Length, sendData }, sequenceNumInit, true);
             sequenceNum = apArea.SequenceNum;
             Model.Entity3762_SouthNew.AddressArea aArea = new Model.Entity3762_SouthNew.AddressArea(hostAddress, meter.Address);
             Model.Entity3762_SouthNew master = new Model.Entity3762_SouthNew(apArea, null, aArea, sequenceNumInit);

@@ -44,7 +44,7 @@ namespace SimulatedConcentrator
                         case Model.Entity3762.ApplicationArea.AFNType.AFN00H_F1:
                             timeout = false;
                             string stateString = netTestState.ToString();
-                            recordLog.ShowSave(_data, stateString + receiveCount, ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
+                            recordLog.ShowSave(_data, stateString + receiveCount, ShowAndSave.Option.SaveAndShow, dtTemp.Ticks);
                             switch (netTestState)
                             {
                                 case NetTestState.Pause:
@@ -103,10 +103,10 @@ namespace SimulatedConcentrator
                                     break;
 
                             }
-                            recordLog.ShowSave(_data, diType + sTemp, ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
+                            recordLog.ShowSave(_data, diType + sTemp, ShowAndSave.Option.SaveAndShow, dtTemp.Ticks);
                             break;
                         case Model.Entity3762.ApplicationArea.AFNType.AFN14H_F2:
-                            recordLog.ShowSave(_data, diType + " Timer", ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
+                            recordLog.ShowSave(_data, diType + " Timer", ShowAndSave.Option.SaveAndShow, dtTemp.Ticks);
                             Model.Entity3762.InfoArea iArea = new Model.Entity3762.InfoAreaDown(
                                 false, seq, false, 0, 0, false, false, false, 0, 0, false, 0);
                             Model.Entity3762.ApplicationArea apArea = new Model.Entity3762.ApplicationArea(
@@ -114,17 +114,17 @@ namespace SimulatedConcentrator
                                 null, Model.Entity3762.ApplicationArea.StandardYear.Y2005,
                                 Model.Entity3762.ApplicationArea.ProtocolType.CJT188, false);
                             Model.Entity3762 e3762_tmrCnfDny = new Model.Entity3762(iArea, apArea, null,
-                                new Model.Entity3762.ControlArea(Model.Entity3762.ControlArea.ControlAreaType.Reply, Model.Entity3762.ControlArea.CommunicationMode.Routing), 0);
-                            Send(e3762_tmrCnfDny.Data, 0, diType + "r_Timer", ShowAndSave.Option.TimeAndBytes);
+                                new Model.Entity3762.ControlArea(Model.Entity3762.ControlArea.ControlAreaType.Reply, Model.Entity3762.ControlArea.CommunicationMode.Broadband), 0);
+                            Send(e3762_tmrCnfDny.Data, 0, diType + "r_Timer", ShowAndSave.Option.Send);
                             break;
                         case Model.Entity3762.ApplicationArea.AFNType.AFN14H_F1:
-                            recordLog.ShowSave(_data, diType + " Req", ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
+                            recordLog.ShowSave(_data, diType + " Req", ShowAndSave.Option.SaveAndShow, dtTemp.Ticks);
                             break;
                         case Model.Entity3762.ApplicationArea.AFNType.AFN06H_F2:
-                            recordLog.ShowSave(_data, diType + " Rep", ShowAndSave.Option.TimeAndText, dtTemp.Ticks);
+                            recordLog.ShowSave(_data, diType + " Rep", ShowAndSave.Option.SaveAndShow, dtTemp.Ticks);
                             break;
                         case Model.Entity3762.ApplicationArea.AFNType.AFN03H_F10:
-                            recordLog.ShowSave(_data, diType, ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
+                            recordLog.ShowSave(_data, diType, ShowAndSave.Option.SaveAndShow, dtTemp.Ticks);
                             if (netTestState == NetTestState.Wait_03H_F10)
                             {
                                 ClearArchivesFunction();
@@ -133,16 +133,16 @@ namespace SimulatedConcentrator
                             {
                                 iArea = new Model.Entity3762.InfoAreaDown(false, 256,
                                     false, 0, 0, true, false, false, 0, 0, false, 0);
-                                Model.Entity3762.ControlArea cArea = new Model.Entity3762.ControlArea(Model.Entity3762.ControlArea.ControlAreaType.Requset, Model.Entity3762.ControlArea.CommunicationMode.Routing);
+                                Model.Entity3762.ControlArea cArea = new Model.Entity3762.ControlArea(Model.Entity3762.ControlArea.ControlAreaType.DownStart, Model.Entity3762.ControlArea.CommunicationMode.Broadband);
                                 apArea = new Model.Entity3762.ApplicationArea(Model.Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddress, Model.Entity3762.ApplicationArea.StandardYear.Y2005, Model.Entity3762.ApplicationArea.ProtocolType.CJT188, false);
                                 Model.Entity3762 master = new Model.Entity3762(iArea, apArea, null, cArea, 0);
-                                Send(master.Data, 0, master.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.TimeAndBytes);
+                                Send(master.Data, 0, master.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.Send);
                             }
                             break;
                         case Model.Entity3762.ApplicationArea.AFNType.AFN06H_F5:
                             roundStatistic.CounterEvent(null);
-                            recordLog.ShowSave(_data, diType + "_" + seqString, ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
-                            Model.Entity645.ControlArea cArea645 = new Model.Entity645.ControlArea(Model.Entity645.ControlArea.FunctionCode.SendData, false, false, false);
+                            recordLog.ShowSave(_data, diType + "_" + seqString, ShowAndSave.Option.SaveAndShow, dtTemp.Ticks);
+                            Model.Entity645.ControlArea cArea645 = new Model.Entity645.ControlArea(Model.Entity645.ControlArea.FunctionCode.WriteData, false, false, false);
                             Model.Entity645.DataArea dArea645 = new Model.Entity645.DataArea(
                                 Model.Entity645.ConstontData.eventClearDT, Model.Entity645.ConstontData.eventClearData, null, null);
                             byte[] addr645 = null;
@@ -154,7 +154,7 @@ namespace SimulatedConcentrator
                                     addr645 = new Model.Entity645(resultTemp.data).Address;
                                 }
                             }
-                            Send(CreatSendData(NetTestState.Confirm, new byte[] { seq }), 0, "_cnf Evnt", ShowAndSave.Option.TimeAndBytes);
+                            Send(CreatSendData(NetTestState.Confirm, new byte[] { seq }), 0, "_cnf Evnt", ShowAndSave.Option.Send);
                             Model.Entity645 e645Erase = new Model.Entity645(cArea645, dArea645, addr645, 0, false);
                             Model.Entity3762.ApplicationArea apArea2 = new Model.Entity3762.ApplicationArea(Model.Entity3762.ApplicationArea.AFNType.AFN13H_F1,
                                 e645Erase.Data, Model.Entity3762.ApplicationArea.StandardYear.Y2005,
@@ -162,29 +162,29 @@ namespace SimulatedConcentrator
                             Model.Entity3762.AddressArea aArea = new Model.Entity3762.AddressArea(hostAddress, addr645, null);
                             iArea = new Model.Entity3762.InfoAreaDown(true, 256, false, 0, 0, true, false, false, 0, 0, false, 0);
                             Model.Entity3762 master1 = new Model.Entity3762(iArea, apArea2, aArea, null, 0);
-                            Send(master1.Data, 0, master1.appArea.Type.ToString() + "_clr Evnt", ShowAndSave.Option.TimeAndBytes);
+                            Send(master1.Data, 0, master1.appArea.Type.ToString() + "_clr Evnt", ShowAndSave.Option.Send);
                             break;
                         case Model.Entity3762.ApplicationArea.AFNType.AFN13H_F1:
                             HandleReceive(_data, e3762_receive, dtTemp, diType);
                             break;
                         case Model.Entity3762.ApplicationArea.AFNType.AFN10H_F21:
-                            recordLog.ShowSave(_data, diType + "_" + seqString, ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
+                            recordLog.ShowSave(_data, diType + "_" + seqString, ShowAndSave.Option.SaveAndShow, dtTemp.Ticks);
                             Handle10HF21(e3762_receive);
                             break;
                         default:
-                            recordLog.ShowSave(_data, diType, ShowAndSave.Option.RecordBytesToTxt, dtTemp.Ticks);
+                            recordLog.ShowSave(_data, diType, ShowAndSave.Option.SaveAndShow, dtTemp.Ticks);
                             break;
                     }
                 }
             }
             catch (Exception e)
             {
-                recordLog.ShowSave(e.Message, "Err", ShowAndSave.Option.AllRecord);
+                recordLog.ShowSave(e.Message, "Err", ShowAndSave.Option.ERROR);
                 if (e.InnerException != null)
-                    recordLog.ShowSave(e.InnerException.ToString(), "Err", ShowAndSave.Option.AllRecord);
-                recordLog.ShowSave(e.Source, "Err", ShowAndSave.Option.AllRecord);
-                recordLog.ShowSave(e.StackTrace, "Err", ShowAndSave.Option.AllRecord);
-                recordLog.ShowSave(e.TargetSite.ToString(), "Err", ShowAndSave.Option.AllRecord);
+                    recordLog.ShowSave(e.InnerException.ToString(), "Err", ShowAndSave.Option.ERROR);
+                recordLog.ShowSave(e.Source, "Err", ShowAndSave.Option.ERROR);
+                recordLog.ShowSave(e.StackTrace, "Err", ShowAndSave.Option.ERROR);
+                recordLog.ShowSave(e.TargetSite.ToString(), "Err", ShowAndSave.Option.ERROR);
             }
         }
 
@@ -194,7 +194,7 @@ namespace SimulatedConcentrator
                 bool isMatch = false;
                 if (taskList == null || taskList.Count < 1)
                 {
-                    recordLog.ShowSave(_data, _diType + "N_Rx", ShowAndSave.Option.RecordBytesToTxt, _dt.Ticks);
+                    recordLog.ShowSave(_data, _diType + "N_Rx", ShowAndSave.Option.SaveAndShow, _dt.Ticks);
                     return;
                 }
                 else
@@ -227,7 +227,7 @@ namespace SimulatedConcentrator
                     }
                     if (!isMatch)
                     {
-                        recordLog.ShowSave(_data, _diType + " N_Mtch", ShowAndSave.Option.RecordBytesToTxt, _dt.Ticks);
+                        recordLog.ShowSave(_data, _diType + " N_Mtch", ShowAndSave.Option.SaveAndShow, _dt.Ticks);
                     }
                 }
             }

@@ -33,7 +33,7 @@ namespace SimulatedConcentrator
       testType = TestType.GDW;
 
       //实例化串口管理类。
-      receiveByProtocol = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType.Frame_Three);
+      receiveByProtocol = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType.Frame3762);
       spConnect = new SerialPortConnect(receiveByProtocol, null);
       spConnect.Open(_sp);
 
@@ -73,7 +73,7 @@ namespace SimulatedConcentrator
             case Entity3762.ApplicationArea.AFNType.AFN00H_F1:
               timeout = false;
               string strState = netTestState.ToString();
-              recordLog.ShowSave(_data, strState + receiveCount, ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
+              recordLog.ShowSave(_data, strState + receiveCount, ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
 
               if (netTestState == NetTestState.Pause) { netTestState = nextTestState; }
               else if (netTestState == NetTestState.ClearArchives) { netTestState = NetTestState.RoundInit; }
@@ -123,23 +123,23 @@ namespace SimulatedConcentrator
                   TaskAddFail(e3762.infoArea.SequenceNum);
                   break;
               }
-              recordLog.ShowSave(_data, str + strForNAC, ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
+              recordLog.ShowSave(_data, str + strForNAC, ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
               break;
             #endregion
             #region Timer
             case Entity3762.ApplicationArea.AFNType.AFN14H_F2:
-              recordLog.ShowSave(_data, str + " Timer", ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
+              recordLog.ShowSave(_data, str + " Timer", ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
               Entity3762.InfoAreaDown infoAreaTimer = new Entity3762.InfoAreaDown(false, seqNum, false, 0, 0, false, false, false, 0, 0, false, 0);
-              Entity3762.ApplicationArea appAreaTimer = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F2, null, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
-              Entity3762 m_e3762Timer = new Entity3762(infoAreaTimer, appAreaTimer, null, new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Down, Entity3762.ControlArea.CommunicationMode.Module), 0);
-              Send(m_e3762Timer.Data, 0, str + "r_Timer", ShowAndSave.Option.SEND, 0);
+              Entity3762.ApplicationArea appAreaTimer = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F2, null, Entity3762.ApplicationArea.StandardYear.Y2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
+              Entity3762 m_e3762Timer = new Entity3762(infoAreaTimer, appAreaTimer, null, new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.Broadband), 0);
+              Send(m_e3762Timer.Data, 0, str + "r_Timer", ShowAndSave.Option.Send, 0);
               break;
             #endregion
             #region 路由请求 14H_F1。
             case Entity3762.ApplicationArea.AFNType.AFN14H_F1:
               if (netTestState == NetTestState.Route_Rx || netTestState == NetTestState.Route_Tx)
               {
-                recordLog.ShowSave(_data, str + " Req", ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
+                recordLog.ShowSave(_data, str + " Req", ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
                 if (netTestState == NetTestState.Route_Tx && timeout)
                 { //前一个未完成,读取前一个档案
                   HandleReceive(e3762, true, dtTemp_Start);
@@ -153,18 +153,18 @@ namespace SimulatedConcentrator
             case Entity3762.ApplicationArea.AFNType.AFN06H_F2:
               if (netTestState == NetTestState.Route_Tx)
               {
-                recordLog.ShowSave(_data, str + " Rep", ShowAndSave.Option.INFO_E, dtTemp_Start.Ticks, false);//记录收到的数据。
+                recordLog.ShowSave(_data, str + " Rep", ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
 
                 netTestState = NetTestState.Route_Rx;
                 HandleReceive(e3762, false, dtTemp_Start);
-                Send(CreatSendData(NetTestState.Confirm, new byte[] { seqNum }), 0, "Confirm", ShowAndSave.Option.SEND, 0);
+                Send(CreatSendData(NetTestState.Confirm, new byte[] { seqNum }), 0, "Confirm", ShowAndSave.Option.Send, 0);
                 timeout = false;
               }
               break;
             #endregion
             #region 复位。
             case Entity3762.ApplicationArea.AFNType.AFN03H_F10:
-              recordLog.ShowSave(_data, str, ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
+              recordLog.ShowSave(_data, str, ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
 
               if (netTestState == NetTestState.Wait_03H_F10)
               { //配置复位后，测试延时发送 03H_FxxH
@@ -173,55 +173,55 @@ namespace SimulatedConcentrator
               else
               {
                 Entity3762.InfoAreaDown infoArea = new Entity3762.InfoAreaDown(false, 256, false, 0, 0, true, false, false, 0, 0, false, 0);
-                Entity3762.ControlArea control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Reply, Entity3762.ControlArea.CommunicationMode.Module);
-                Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddress, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
+                Entity3762.ControlArea control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Reply, Entity3762.ControlArea.CommunicationMode.Broadband);
+                Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddress, Entity3762.ApplicationArea.StandardYear.Y2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
                 Entity3762 m_e3762F5H = new Entity3762(infoArea, appArea, null, control, 0);
-                Send(m_e3762F5H.Data, 0, m_e3762F5H.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.SEND, 0);
+                Send(m_e3762F5H.Data, 0, m_e3762F5H.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.Send, 0);
               }
               break;
             #endregion
             #region 事件清除。重要事件
             case Entity3762.ApplicationArea.AFNType.AFN06H_F5:
               roundStatistic.CounterEvent();
-              recordLog.ShowSave(_data, (str + "_" + strSeqNum), ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
+              recordLog.ShowSave(_data, (str + "_" + strSeqNum), ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
 
               Entity645.ControlArea control645 = new Entity645.ControlArea(Entity645.ControlArea.FunctionCode.BroadcastCheckTime,
                 false, false, false);
               Entity645.DataArea dataArea645 = new Entity645.DataArea(Entity645.ConstontData.eventClearDT,
                 Entity645.ConstontData.eventClearData, null, null);
               byte[] meterAddr = null;
-              foreach (ProtocolReceiveClass.DataAnalysisResult rst in ProtocolReceiveClass.AnalysisByteArray(e3762.appArea.DataUnit, ProtocolReceiveClass.FrameType.Frame_One))
+              foreach (ProtocolReceiveClass.DataAnalysisResult rst in ProtocolReceiveClass.AnalysisByteArray(e3762.appArea.DataUnit, ProtocolReceiveClass.FrameType.Frame645))
               {
-                if (rst.fType == ProtocolReceiveClass.FrameType.Frame_One)
+                if (rst.fType == ProtocolReceiveClass.FrameType.Frame645)
                 {
                   meterAddr = new Entity645(rst.data).Address;
                 }
               }
-              Send(CreatSendData(NetTestState.Confirm, new byte[] { seqNum }), 0, "_cnf Evnt", ShowAndSave.Option.SEND, 0);
+              Send(CreatSendData(NetTestState.Confirm, new byte[] { seqNum }), 0, "_cnf Evnt", ShowAndSave.Option.Send, 0);
 
               Entity645 entity645 = new Entity645(control645, dataArea645, meterAddr, 0);
 
-              Entity3762.ApplicationArea appAreaEvent = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN13H_F1, entity645.Data, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
+              Entity3762.ApplicationArea appAreaEvent = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN13H_F1, entity645.Data, Entity3762.ApplicationArea.StandardYear.Y2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
               Entity3762.AddressArea addArea = new Entity3762.AddressArea(hostAddress, meterAddr, null);
               Entity3762.InfoAreaDown infoAreaEvent = new Entity3762.InfoAreaDown(true, 256, false, 0, 0, true, false, false, 0, 0, false, 0);
               Entity3762 m_e3762F13H = new Entity3762(infoAreaEvent, appAreaEvent, addArea, null, 0);
-              Send(m_e3762F13H.Data, 0, m_e3762F13H.appArea.Type.ToString() + "_clr Evnt", ShowAndSave.Option.SEND, 0);
+              Send(m_e3762F13H.Data, 0, m_e3762F13H.appArea.Type.ToString() + "_clr Evnt", ShowAndSave.Option.Send, 0);
               break;
             #endregion
             #region 计量电能表事件数据(重要事件)确认帧。
             case Entity3762.ApplicationArea.AFNType.AFN13H_F1:
-              recordLog.ShowSave(_data, (str + "_" + strSeqNum), ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
+              recordLog.ShowSave(_data, (str + "_" + strSeqNum), ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
               break;
             #endregion
             #region 上行主动上报和应答帧。
             case Entity3762.ApplicationArea.AFNType.AFN10H_F21:
-              recordLog.ShowSave(_data, (str + "_" + strSeqNum), ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
+              recordLog.ShowSave(_data, (str + "_" + strSeqNum), ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
               Handle10HF21(e3762);
               break;
             #endregion
             #region 其他帧。
             default:
-              recordLog.ShowSave(_data, str, ShowAndSave.Option.INFO, dtTemp_Start.Ticks, false);//记录收到的数据。
+              recordLog.ShowSave(_data, str, ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
               break;
             #endregion
           }
@@ -255,7 +255,7 @@ namespace SimulatedConcentrator
           byte[] sendData = meter.IsNeedReadNow(true);
           if (sendData == null)//任务完成
           {
-            Send(CreatSendData(NetTestState.Route_Tx, new byte[] { _e3762.infoArea.SequenceNum }), 0, "Finish", ShowAndSave.Option.SEND, 0);//记录发送的数据。
+            Send(CreatSendData(NetTestState.Route_Tx, new byte[] { _e3762.infoArea.SequenceNum }), 0, "Finish", ShowAndSave.Option.Send, 0);//记录发送的数据。
             timeout = false; //不进超时判断。
           }
           else
@@ -267,12 +267,12 @@ namespace SimulatedConcentrator
             listData.AddRange(sendData);
             listData.Add(0);
 
-            Entity3762.ControlArea control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Down, Entity3762.ControlArea.CommunicationMode.Module);
+            Entity3762.ControlArea control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.Broadband);
             Entity3762.InfoAreaDown infoArea = new Entity3762.InfoAreaDown(true, _e3762.infoArea.SequenceNum, false, 0, 0, false, false, false, 0, 0, false, 0);
-            Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F1, listData.ToArray(), Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
+            Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F1, listData.ToArray(), Entity3762.ApplicationArea.StandardYear.Y2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
             Entity3762.AddressArea addArea = new Entity3762.AddressArea(hostAddress, meter.Address, null);
             Entity3762 m_e3762A14H_Dn = new Entity3762(infoArea, appArea, addArea, control, 0);
-            Send(m_e3762A14H_Dn.Data, 0, " Rsp", ShowAndSave.Option.INFO_S, 0);//发送时，记录发送的数据。
+            Send(m_e3762A14H_Dn.Data, 0, " Rsp", ShowAndSave.Option.Send, 0);//发送时，记录发送的数据。
             timeout = true; //进超时判断
             curMeter = meter;
             timeRorMeter.Reset();
@@ -355,13 +355,13 @@ namespace SimulatedConcentrator
     {
       Entity3762.InfoArea infoArea = new Entity3762.InfoAreaDown(false, 256, false, 0, 0, true, false, false, 0, 0, false, 0);
       Entity3762.ApplicationArea appArea = null;
-      Entity3762.ControlArea control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Reply, Entity3762.ControlArea.CommunicationMode.Module);
+      Entity3762.ControlArea control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Reply, Entity3762.ControlArea.CommunicationMode.Broadband);
       switch (_nts)
       {
         case NetTestState.Route_Tx:
-          control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Down, Entity3762.ControlArea.CommunicationMode.Module);
+          control = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.Broadband);
           infoArea = new Entity3762.InfoAreaDown(false, _data[0], false, 0, 0, false, false, false, 0, 0, false, 0);
-          appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F1, new byte[] { 0x01, 0x00, 0, 0 }, Entity3762.ApplicationArea.StandardYear.y2_2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
+          appArea = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F1, new byte[] { 0x01, 0x00, 0, 0 }, Entity3762.ApplicationArea.StandardYear.Y2009, Entity3762.ApplicationArea.ProtocolType._698_1_2013, false);
           break;
         default:
           return base.CreatSendData(_nts, _data);

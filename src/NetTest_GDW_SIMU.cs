@@ -29,8 +29,8 @@ namespace SimulatedConcentrator
 
             // 给 协议接受类 初始化
             receiveByProtocol = new ProtocolReceiveClass(2000,
-                ProtocolReceiveClass.FrameType._3761,
-                ProtocolReceiveClass.FrameType._3762);
+                ProtocolReceiveClass.FrameType.Frame3761,
+                ProtocolReceiveClass.FrameType.Frame3762);
 
             // 给 串口连接类 初始化
             spConnect = new SerialPortConnect(receiveByProtocol, null);
@@ -162,10 +162,10 @@ namespace SimulatedConcentrator
                             Entity3762.ApplicationArea.AFNType.AFN14H_F2, null);
 
                         Entity3762 e3762_send = new Entity3762(infoarea, appArea, null,
-                            new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType._3762_UP, Entity3762.ControlArea.CommunicationMode._3761_06));
+                            new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Reply, Entity3762.ControlArea.CommunicationMode.Broadband));
 
                         // 回复报文
-                        Send(e3762_send.Data, 0, str_type + "r_Timer", ShowAndSave.Option.ShowSend, 0);
+                        Send(e3762_send.Data, 0, str_type + "r_Timer", ShowAndSave.Option.Send, 0);
                     }
                     else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFNF1H_F1)   // 请求7类2级任务数据
                     {
@@ -186,13 +186,13 @@ namespace SimulatedConcentrator
                         else
                         {
                             Entity3762.InfoAreaDown infoarea = new Entity3762.InfoAreaDown(false, 0x100, false, 0x00, 0x00, true, false, false, 0x00, 0x00, false, 0);
-                            Entity3762.ControlArea controlArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType._3762_DOWN,
-                                Entity3762.ControlArea.CommunicationMode._3761_06);
+                            Entity3762.ControlArea controlArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart,
+                                Entity3762.ControlArea.CommunicationMode.Broadband);
                             Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(
                                 Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddress);
 
                             Entity3762 e3762_send = new Entity3762(infoarea, appArea, null, controlArea);
-                            Send(e3762_send.Data, 0, e3762_send.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.ShowSend, 0);
+                            Send(e3762_send.Data, 0, e3762_send.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.Send, 0);
                         }
                     }
                     else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN06H_F5)
@@ -206,10 +206,10 @@ namespace SimulatedConcentrator
                         // 依次提取数据
                         byte[] meterAddr = null;
                         List<ProtocolReceiveClass.DataAnalysisResult> listDAR = ProtocolReceiveClass.AnalysisByteArray(e3762_receive.appArea.DataUnit,
-                            ProtocolReceiveClass.FrameType._645);
+                            ProtocolReceiveClass.FrameType.Frame645);
                         foreach (ProtocolReceiveClass.DataAnalysisResult t in listDAR)
                         {
-                            if (t.fType == ProtocolReceiveClass.FrameType._645)
+                            if (t.fType == ProtocolReceiveClass.FrameType.Frame645)
                             {
                                 meterAddr = new Entity645(t.data).Address;
                                 break;
@@ -224,8 +224,8 @@ namespace SimulatedConcentrator
                         }
 
                         // 用于关联超时计数器
-                        Entity3762.ControlArea controlArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType._3762_UP,
-                                Entity3762.ControlArea.CommunicationMode._3761_06);
+                        Entity3762.ControlArea controlArea = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Reply,
+                                Entity3762.ControlArea.CommunicationMode.Broadband);
 
                         Entity3762.InfoAreaDown infoarea = new Entity3762.InfoAreaDown(false, seqNum, false, 0x00, 0x00, false, false, false, 0x00, 0x00, false, 0);
                         Entity3762.ApplicationArea appArea = new Entity3762.ApplicationArea(
@@ -234,13 +234,13 @@ namespace SimulatedConcentrator
                         Entity3762 e3762_send = new Entity3762(infoarea, appArea, null, controlArea);
 
                         // 回复报文
-                        Send(e3762_send.Data, 0, e3762_send.appArea.Type.ToString() + "_cnf Evnt", ShowAndSave.Option.ShowSend, 0);
+                        Send(e3762_send.Data, 0, e3762_send.appArea.Type.ToString() + "_cnf Evnt", ShowAndSave.Option.Send, 0);
 
                         // 根据上报数据长度 判断是否 需要回复清除上报数据
                         if (e3762_receive.Length == 60 || e3762_receive.Length == 48)
                             return;
 
-                        Entity645.ControlArea controlArea_645 = new Entity645.ControlArea(Entity645.ControlArea.FunctionCode._645_20, false, false, false);
+                        Entity645.ControlArea controlArea_645 = new Entity645.ControlArea(Entity645.ControlArea.FunctionCode.WriteData, false, false, false);
                         Entity645.DataArea dataArea_645 = new Entity645.DataArea(Entity645.ConstontData.eventClearDT, Entity645.ConstontData.eventClearData);
                         Entity645 e645 = new Entity645(controlArea_645, dataArea_645, meterAddr, 0x00, false);
 
@@ -254,7 +254,7 @@ namespace SimulatedConcentrator
                         e3762_send = new Entity3762(infoarea, appArea, addressArea, controlArea);
 
                         // 清除上报事件
-                        Send(e3762_send.Data, 0, e3762_send.appArea.Type.ToString() + "_clr Evnt", ShowAndSave.Option.ShowSend, 0);
+                        Send(e3762_send.Data, 0, e3762_send.appArea.Type.ToString() + "_clr Evnt", ShowAndSave.Option.Send, 0);
                     }
                     else if (e3762_receive.appArea.Type == Entity3762.ApplicationArea.AFNType.AFN14H_F3)
                     {
@@ -285,15 +285,15 @@ namespace SimulatedConcentrator
             catch (Exception ex)
             {
                 recordLog.ShowSave(ex.Message, "Err",
-                    ShowAndSave.Option.ShowReceiveTime, 0);
+                    ShowAndSave.Option.ERROR, 0);
                 recordLog.ShowSave(ex.InnerException != null ? ex.InnerException.ToString() : String.Empty, "Err",
-                    ShowAndSave.Option.ShowReceiveTime, 0);
+                    ShowAndSave.Option.ERROR, 0);
                 recordLog.ShowSave(ex.Source, "Err",
-                    ShowAndSave.Option.ShowReceiveTime, 0);
+                    ShowAndSave.Option.ERROR, 0);
                 recordLog.ShowSave(ex.StackTrace, "Err",
-                    ShowAndSave.Option.ShowReceiveTime, 0);
+                    ShowAndSave.Option.ERROR, 0);
                 recordLog.ShowSave(ex.TargetSite.ToString(), "Err",
-                    ShowAndSave.Option.ShowReceiveTime, 0);
+                    ShowAndSave.Option.ERROR, 0);
                 return;
             }
         }

@@ -33,7 +33,7 @@ namespace SimulatedConcentrator
         {
           
             testType = TestType.GDW;
-            receiveByProtocol = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType.GDW);
+            receiveByProtocol = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType.Frame3762);
             spConnect = new SerialPortConnect(receiveByProtocol);
             spConnect.Open(_sp);          
 
@@ -106,7 +106,7 @@ namespace SimulatedConcentrator
                             {
                                 timeout = false; 
                                 
-                                recordLog.ShowSave(_data, netTestState.ToString() + receiveCount, ShowAndSave.Option.Receive, dt.Ticks);
+                                recordLog.ShowSave(_data, netTestState.ToString() + receiveCount, ShowAndSave.Option.SaveAndShow, dt.Ticks);
                                 switch (netTestState)
                                 {                                           
                                     case NetTestState.Pause:
@@ -163,35 +163,35 @@ namespace SimulatedConcentrator
                                         TaskAddFail(e.infoArea.SequenceNum);
                                         break;
                                 }
-                                recordLog.ShowSave(_data, title + str, ShowAndSave.Option.Receive, dt.Ticks);
+                                recordLog.ShowSave(_data, title + str, ShowAndSave.Option.SaveAndShow, dt.Ticks);
                             }
                             break;                    
                         case Entity3762.ApplicationArea.AFNType.AFN10H_F21:
 
-                            recordLog.ShowSave(_data, "check Net", ShowAndSave.Option.Receive, dt.Ticks);
+                            recordLog.ShowSave(_data, "check Net", ShowAndSave.Option.SaveAndShow, dt.Ticks);
                             Handle10HF21(e);
                             break;
 
                         case Entity3762.ApplicationArea.AFNType.AFN10H_F112:
                             
-                            recordLog.ShowSave(_data, "check Ver", ShowAndSave.Option.Receive, dt.Ticks);
+                            recordLog.ShowSave(_data, "check Ver", ShowAndSave.Option.SaveAndShow, dt.Ticks);
                             Handle10HF112(e);
                             break;
 
                         case Entity3762.ApplicationArea.AFNType.AFN14H_F2:
 
-                            recordLog.ShowSave(_data, title + " Timer", ShowAndSave.Option.Receive, dt.Ticks);
+                            recordLog.ShowSave(_data, title + " Timer", ShowAndSave.Option.SaveAndShow, dt.Ticks);
 
                             Entity3762.InfoArea info = new Entity3762.InfoAreaDown(false, sequenceNum);
                             Entity3762.ApplicationArea appl = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN14H_F2);
-                            Entity3762 endata = new Entity3762(info, appl, null, new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.RC2, Entity3762.ControlArea.CommunicationMode.A15H), 0x00);
+                            Entity3762 endata = new Entity3762(info, appl, null, new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Reply, Entity3762.ControlArea.CommunicationMode.Broadband), 0x00);
                             Send(endata.Data, 0, title + "r_Timer", ShowAndSave.Option.Send);
 
                             break;
 
                         case Entity3762.ApplicationArea.AFNType.AFN03H_F10:
 
-                            recordLog.ShowSave(_data, title, ShowAndSave.Option.Receive, dt.Ticks);                    
+                            recordLog.ShowSave(_data, title, ShowAndSave.Option.SaveAndShow, dt.Ticks);                    
                             
                             if (netTestState == NetTestState.Wait_03H_F10)
                             {
@@ -200,7 +200,7 @@ namespace SimulatedConcentrator
                             else
                             {
                                 info = new Entity3762.InfoAreaDown(false, 0x100, false, 0, 0, true, false, false);
-                                Entity3762.ControlArea ca = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.RC0, Entity3762.ControlArea.CommunicationMode.A15H);
+                                Entity3762.ControlArea ca = new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.Broadband);
                                 appl = new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN05H_F1, hostAddress);
                                 endata = new Entity3762(info, appl, null, ca, 0x00);
                                 Send(endata.Data, 0, endata.appArea.Type.ToString() + "CCO Reset", ShowAndSave.Option.Send);
@@ -209,16 +209,16 @@ namespace SimulatedConcentrator
                             break;
 
                         case Entity3762.ApplicationArea.AFNType.AFN13H_F2:                           
-                           recordLog.ShowSave(_data, title + "_" +seqString, ShowAndSave.Option.Receive, dt.Ticks);
+                           recordLog.ShowSave(_data, title + "_" +seqString, ShowAndSave.Option.SaveAndShow, dt.Ticks);
                             break;
 
                         case Entity3762.ApplicationArea.AFNType.AFN15H_F1:
-                            recordLog.ShowSave(_data, "15H-F1", ShowAndSave.Option.Receive, dt.Ticks);
+                            recordLog.ShowSave(_data, "15H-F1", ShowAndSave.Option.SaveAndShow, dt.Ticks);
                             Handle15HF1(e);
                             break;
 
                         default:
-                             recordLog.ShowSave(_data, title, ShowAndSave.Option.Receive, dt.Ticks);
+                             recordLog.ShowSave(_data, title, ShowAndSave.Option.SaveAndShow, dt.Ticks);
                             break;
                     }
                 }
@@ -226,14 +226,14 @@ namespace SimulatedConcentrator
             }
             catch (Exception ex)
             {
-                recordLog.ShowSave(ex.Message, "Err", ShowAndSave.Option.Err);
+                recordLog.ShowSave(ex.Message, "Err", ShowAndSave.Option.ERROR);
                 if (ex.InnerException != null)
                 {
-                    recordLog.ShowSave(ex.InnerException.ToString(), "Err", ShowAndSave.Option.Err);
+                    recordLog.ShowSave(ex.InnerException.ToString(), "Err", ShowAndSave.Option.ERROR);
                 }
-                recordLog.ShowSave(ex.Source,"Err",ShowAndSave.Option.Err);
-                recordLog.ShowSave(ex.StackTrace, "Err", ShowAndSave.Option.Err);
-                recordLog.ShowSave(ex.TargetSite.ToString(), "Err", ShowAndSave.Option.Err);
+                recordLog.ShowSave(ex.Source,"Err",ShowAndSave.Option.ERROR);
+                recordLog.ShowSave(ex.StackTrace, "Err", ShowAndSave.Option.ERROR);
+                recordLog.ShowSave(ex.TargetSite.ToString(), "Err", ShowAndSave.Option.ERROR);
             }
         }
 
@@ -500,7 +500,7 @@ namespace SimulatedConcentrator
         protected override int RoundEndFunction()
         {
             TimeSpan tp = new TimeSpan(timeRorMeter.GetTimeTicks());
-            recordLog.ShowSave("文件升级用时：" + tp.TotalSeconds, "END",ShowAndSave.Option.End);
+            recordLog.ShowSave("文件升级用时：" + tp.TotalSeconds, "END",ShowAndSave.Option.SaveAndShow);
 
 
             string not_success = "未升级成功的节点：\n" + string.Empty.PadLeft(ShowAndSave.headLength, ' ');
@@ -518,7 +518,7 @@ namespace SimulatedConcentrator
                 }
 
             }
-            recordLog.ShowSave(not_success, "END", ShowAndSave.Option.End);
+            recordLog.ShowSave(not_success, "END", ShowAndSave.Option.SaveAndShow);
                 Stop(false);
 
             

@@ -16,7 +16,7 @@ namespace SimulatedConcentrator
             : base(_recordLog)
         {
             testType = TestType.South;
-            receiveByProtocol = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType.Standard, ProtocolReceiveClass.FrameType.Gb645_07);
+            receiveByProtocol = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType.Frame3762, ProtocolReceiveClass.FrameType.Frame645);
             spConnect = new SerialPortConnect(receiveByProtocol);
             spConnect.Open(_sp); 
             loopControl.Add(NetTestState.ReadMeter, ReadMeterFunction);
@@ -81,7 +81,7 @@ namespace SimulatedConcentrator
                 { 
                     case  Entity3762_SouthNew.ApplicationArea.DiType.AFN00H_F1:
                         timeout = false;
-                        recordLog.ShowSave(_data, title +netTestState.ToString()+ receiveCount, ShowAndSave.Option.Receive, dt.Ticks);
+                        recordLog.ShowSave(_data, title +netTestState.ToString()+ receiveCount, ShowAndSave.Option.SaveAndShow, dt.Ticks);
                         switch (netTestState)
                         {
                             case NetTestState.Pause:                               
@@ -139,14 +139,14 @@ namespace SimulatedConcentrator
                                 TaskAddFail(e.AppArea.SequenceNum);
                                 break;
                         }
-                        recordLog.ShowSave(_data, title + str, ShowAndSave.Option.Receive, dt.Ticks);
+                        recordLog.ShowSave(_data, title + str, ShowAndSave.Option.SaveAndShow, dt.Ticks);
                         break;
                    
                     case Entity3762_SouthNew.ApplicationArea.DiType.AFN05H_F1:
                         bool find= false;
                         if (taskList == null  || taskList.Count < 1)
                         {
-                            recordLog.ShowSave(_data, title+" No Task", ShowAndSave.Option.Receive, dt.Ticks); 
+                            recordLog.ShowSave(_data, title+" No Task", ShowAndSave.Option.SaveAndShow, dt.Ticks); 
                         }
                         else
                         {
@@ -175,7 +175,7 @@ namespace SimulatedConcentrator
                             }
                             if (!find)
                             {
-                                recordLog.ShowSave(_data, title + " Task Not Match", ShowAndSave.Option.Receive, dt.Ticks); 
+                                recordLog.ShowSave(_data, title + " Task Not Match", ShowAndSave.Option.SaveAndShow, dt.Ticks); 
                             }
                
                         }
@@ -210,14 +210,14 @@ namespace SimulatedConcentrator
                  
                     case Entity3762_SouthNew.ApplicationArea.DiType.AFN06H:
 
-                        recordLog.ShowSave(_data, title+" Timer", ShowAndSave.Option.Receive, dt.Ticks);
+                        recordLog.ShowSave(_data, title+" Timer", ShowAndSave.Option.SaveAndShow, dt.Ticks);
 
                         Entity3762_SouthNew endata = new Entity3762_SouthNew(Entity3762_SouthNew.ApplicationArea.DiType.AFN06H, null, null, false, sequenceNum, 0x100);
                         Send(endata.Data, 0, "r_Timer", ShowAndSave.Option.Send);                        
                         break;
 
                     case Entity3762_SouthNew.ApplicationArea.DiType.AFN03H_F2:
-                       recordLog.ShowSave(_data, title, ShowAndSave.Option.Receive, dt.Ticks);
+                       recordLog.ShowSave(_data, title, ShowAndSave.Option.SaveAndShow, dt.Ticks);
                         if (netTestState == NetTestState.Reset)
                         {
                             ClearArchivesFunction();
@@ -225,7 +225,7 @@ namespace SimulatedConcentrator
                         break;
                        
                     default:
-                         recordLog.ShowSave(_data, title, ShowAndSave.Option.Receive, dt.Ticks);
+                         recordLog.ShowSave(_data, title, ShowAndSave.Option.SaveAndShow, dt.Ticks);
                         break;
 
                 }
@@ -249,7 +249,7 @@ namespace SimulatedConcentrator
         /// </summary>
         protected int StartTaskFunction()
         {
-            Send(CreatSendData(NetTestState.ReStart), interval_5s, "Start Task", ShowAndSave.Option.SaveAndSave);
+            Send(CreatSendData(NetTestState.ReStart), interval_5s, "Start Task", ShowAndSave.Option.SaveAndShow);
             return 0;
         }
 

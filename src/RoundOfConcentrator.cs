@@ -470,7 +470,7 @@ namespace SimulatedConcentrator
                     }
                     else
                     {
-                        logrecord.ShowSave("isTimeOver:" + isTimeOver.ToString() + " isDayFreezeOver:" + isDayFreezeOver.ToString(), "Debug_Round", ShowAndSave.Option.WRNNING);
+                        logrecord.ShowSave("isTimeOver:" + isTimeOver.ToString() + " isDayFreezeOver:" + isDayFreezeOver.ToString(), "Debug_Round", ShowAndSave.Option.ERROR);
                     }
                 }
                 else //另一种方式触发结束，需要判断是否是否达到每轮次最大时间段
@@ -481,7 +481,7 @@ namespace SimulatedConcentrator
                     }
                     else
                     {
-                        logrecord.ShowSave("error", "Debug_Round", ShowAndSave.Option.WRNNING);
+                        logrecord.ShowSave("error", "Debug_Round", ShowAndSave.Option.ERROR);
                     }
                 }
             }

@@ -1458,7 +1458,7 @@ namespace SimulatedConcentrator
             Timer atemp = sender as Timer;
             atemp.Stop();
 
-            recordLog.ShowSave(isInvoked.ToString(), "isInvoked", ShowAndSave.Option.FOR_DEBUG,0);
+            recordLog.ShowSave(isInvoked.ToString(), "isInvoked", ShowAndSave.Option.SaveAndShow,0);
 
             if (autoStart)
             {
@@ -1877,7 +1877,7 @@ namespace SimulatedConcentrator
                         string filePath = UniversalProject.DialogFilePath.ReturnOpenPath(UniversalProject.DialogFilePath.ExtensionType.BIN, Application.StartupPath, true);
                         if (System.IO.File.Exists(filePath))
                         {
-                            recordLog.ShowSave(filePath, "IAP file path", ShowAndSave.Option.ERR, 0);
+                            recordLog.ShowSave(filePath, "IAP file path", ShowAndSave.Option.ERROR, 0);
                             netTestClass = new NetTest_IAP(netTestSerialPortSet.portSet.port, recordLog, filePath, netTestIAP_comboBox.SelectedItem.ToString(), (int)netTestMaxRoundTime_numericUpDown.Value);
                         }
                         else

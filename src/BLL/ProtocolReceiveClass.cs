@@ -11,7 +11,7 @@ namespace BLL
     {
         #region 类型定义
         /// <summary>
-        /// 帧类型（同一行的名字为同一个值）
+        /// 帧类型
         /// </summary>
         public enum FrameType
         {
@@ -19,15 +19,15 @@ namespace BLL
             /// <summary>
             /// 1376.2 / 南网帧：68 L L C … CS 16（L 为整帧长度，2 字节小端）
             /// </summary>
-            GB_698, _3762 = GB_698, Frame3762 = GB_698, GDW = GB_698, Frame_Three = GB_698, Standard = GB_698,
+            Frame3762,
             /// <summary>
             /// 376.1 帧：68 L L L L 68 C … CS 16（L 的高 14 位为用户数据长度）
             /// </summary>
-            GB_3761, _3761 = GB_3761,
+            Frame3761,
             /// <summary>
             /// DL/T 645-2007 帧：68 A0..A5 68 C L DATA CS 16
             /// </summary>
-            DT645, _645 = DT645, Frame645 = DT645, Frame_One = DT645, Gb645_07 = DT645,
+            Frame645,
             /// <summary>
             /// DL/T 645-1997 帧（帧形与 645-2007 相同，按控制码区分）
             /// </summary>
@@ -219,7 +219,7 @@ namespace BLL
         /// <summary>
         /// 检查 _start 处起是否为一帧 _type 类型的完整报文（长度、帧尾、校验和）
         /// </summary>
-        /// <param name="_type">要检查的类型；645 帧形返回时按控制码改为 DT645 或 JQ97</param>
+        /// <param name="_type">要检查的类型；645 帧形返回时按控制码改为 Frame645 或 JQ97</param>
         /// <param name="_length">完整帧长度</param>
         private static CheckResult CheckFrame(List<byte> _buf, int _start, int _maxLength, ref FrameType _type, out int _length)
         {
@@ -228,7 +228,7 @@ namespace BLL
             int _csStart;
             switch (_type)
             {
-                case FrameType.GB_698:
+                case FrameType.Frame3762:
                     //68 L L C … CS 16
                     if (_avail < 3)
                     {
@@ -241,7 +241,7 @@ namespace BLL
                     }
                     _csStart = 3;
                     break;
-                case FrameType.GB_3761:
+                case FrameType.Frame3761:
                     //68 L L L L 68 C … CS 16
                     if (_avail < 6)
                     {
@@ -254,7 +254,7 @@ namespace BLL
                     _length = ((_buf[_start + 1] | (_buf[_start + 2] << 8)) >> 2) + 8;
                     _csStart = 6;
                     break;
-                case FrameType.DT645:
+                case FrameType.Frame645:
                 case FrameType.JQ97:
                     //68 A0..A5 68 C L DATA CS 16
                     if (_avail < 10)
@@ -288,11 +288,11 @@ namespace BLL
             {
                 return CheckResult.Invalid;
             }
-            if (_type == FrameType.DT645 || _type == FrameType.JQ97)
+            if (_type == FrameType.Frame645 || _type == FrameType.JQ97)
             {
                 //功能码 08 广播校时两版相同；其余小于 11H 的为 1997 版功能码
                 int _function = _buf[_start + 8] & 0x1F;
-                _type = (_function < 0x11 && _function != 0x08) ? FrameType.JQ97 : FrameType.DT645;
+                _type = (_function < 0x11 && _function != 0x08) ? FrameType.JQ97 : FrameType.Frame645;
             }
             return CheckResult.Complete;
         }

@@ -61,7 +61,7 @@ namespace Model
             infoArea = _infoArea;
             appArea = _appArea;
             addressArea = _addressArea;
-            ControlArea _control = _controlArea ?? new ControlArea(ControlArea.ControlAreaType.Down, ControlArea.CommunicationMode.CommunicationB);
+            ControlArea _control = _controlArea ?? new ControlArea(ControlArea.ControlAreaType.DownStart, ControlArea.CommunicationMode.Broadband);
 
             // 通信模块标识、中继级别 与 地址域 保持一致
             infoArea.SetAddressSign(addressArea != null, addressArea == null ? 0 : addressArea.RelayCount);
@@ -114,7 +114,7 @@ namespace Model
 
             bool _isUp = (_data[_s + 3] & 0x80) != 0;
             byte[] _r = _data.Skip(_s + 4).Take(6).ToArray();
-            InfoArea _info = _isUp ? (InfoArea)new InfoAreaUp(_r) : new InfoAreaDown(_r);
+            InfoArea _info = _isUp ? new InfoAreaUp(_r) : new InfoAreaDown(_r);
             int _p = _s + 10;
             int _end = _s + _len - 2;
             AddressArea _addr = null;
@@ -189,14 +189,8 @@ namespace Model
             {
                 /// <summary>下行、从动站：集中器应答模块的请求</summary>
                 Reply = 0x00,
-                _3762_UP = 0x00,
-                RC2 = 0x00,
                 /// <summary>下行、启动站：集中器发起的命令</summary>
-                Down = 0x40,
-                DownStart = 0x40,
-                Requset = 0x40,
-                _3762_DOWN = 0x40,
-                RC0 = 0x40
+                DownStart = 0x40
             }
 
             /// <summary>
@@ -204,11 +198,7 @@ namespace Model
             /// </summary>
             public enum CommunicationMode : byte
             {
-                CommunicationB = 3,
-                Module = 3,
-                Routing = 3,
-                A15H = 3,
-                _3761_06 = 3
+                Broadband = 3
             }
 
             /// <summary>
@@ -481,7 +471,7 @@ namespace Model
             public enum StandardYear
             {
                 Y2005,
-                y2_2009
+                Y2009
             }
 
             /// <summary>

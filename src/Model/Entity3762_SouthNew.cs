@@ -225,7 +225,7 @@ namespace Model
                 /// <summary>初始化任务</summary>
                 AFN01H_F3 = 0xE8020103,
                 /// <summary>添加任务</summary>
-                T01 = 0xE8020201,
+                AFN02H_F1 = 0xE8020201,
                 /// <summary>启动任务</summary>
                 AFN02H_F8 = 0xE8020208,
                 /// <summary>暂停任务</summary>
@@ -281,7 +281,7 @@ namespace Model
             /// 组应用数据域
             /// </summary>
             /// <param name="_diType">数据标识</param>
-            /// <param name="_content">数据单元内容：T01 为 object[] { 任务号, 优先级, 是否需要回复(1/0), 超时时间(s), 报文长度, 报文 }；
+            /// <param name="_content">数据单元内容：AFN02H_F1 为 object[] { 任务号, 优先级, 是否需要回复(1/0), 超时时间(s), 报文长度, 报文 }；
             /// AFN04H_F1 为主节点地址，AFN04H_F2 为首尾相接的从节点地址（显示顺序，组帧时加数量并颠倒）；
             /// AFN06H 为空时填当前时间，AFN00H_F1 为空时填等待时间 0；其余为数据单元原样字节</param>
             /// <param name="_seq">帧序号，0x100 取下一个序号</param>
@@ -296,7 +296,7 @@ namespace Model
                 List<byte> _unit = new List<byte>();
                 switch (_diType)
                 {
-                    case DiType.T01:
+                    case DiType.AFN02H_F1:
                         object[] _task = (object[])_content;
                         int _id = Convert.ToInt32(_task[0]);
                         int _timeout = Convert.ToInt32(_task[3]);

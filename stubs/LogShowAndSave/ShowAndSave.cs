@@ -17,38 +17,18 @@ namespace LogShowAndSave
     {
         #region 选项
         /// <summary>
-        /// 显示/保存选项。取值为标志组合：1 显示，2 保存，4 发送颜色，8 错误颜色；含义相同的名字取同一值
+        /// 显示/保存选项。取值为标志组合：1 显示，2 保存，4 发送颜色，8 错误颜色
         /// </summary>
         public enum Option
         {
             /// <summary>只保存，不显示</summary>
             Hide = 2,
             /// <summary>显示并保存：一般信息、收到的数据</summary>
-            SaveAndSave = 3,
-            SaveAndShow = SaveAndSave,
-            SaveAndAddToRxTx = SaveAndSave,
-            Receive = SaveAndSave,
-            RecordBytesToTxt = SaveAndSave,
-            INFO = SaveAndSave,
-            INFO_E = SaveAndSave,
-            TimeAndText = SaveAndSave,
-            End = SaveAndSave,
-            FOR_DEBUG = SaveAndSave,
+            SaveAndShow = 3,
             /// <summary>显示并保存，发送颜色：发出的数据</summary>
             Send = 7,
-            SEND = Send,
-            ShowSend = Send,
-            INFO_S = Send,
-            TimeAndBytes = Send,
-            AddToRxTx = Send,
             /// <summary>显示并保存，错误颜色：异常、告警</summary>
-            ERROR = 11,
-            ERR = ERROR,
-            Err = ERROR,
-            SaveAndShowErr = ERROR,
-            ShowReceiveTime = ERROR,
-            AllRecord = ERROR,
-            WRNNING = ERROR,
+            ERROR = 11
         }
         #endregion
 

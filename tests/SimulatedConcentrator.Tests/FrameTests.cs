@@ -38,7 +38,7 @@ namespace SimulatedConcentrator.Tests
                 new Entity3762.InfoAreaDown(true, 0x05, false, 0, 0, true, false, false, 0, 0, false, 0),
                 new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN13H_F1, read645),
                 new Entity3762.AddressArea(host, meter, null),
-                new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.Requset, Entity3762.ControlArea.CommunicationMode.Routing), 0);
+                new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.Broadband), 0);
 
             Assert.Equal(H("68 2F 00 43 0C 00 00 00 00 05 66 55 44 33 22 11 01 00 00 00 00 00 13 01 00 02 00 00 10 "
                 + "68 01 00 00 00 00 00 68 11 04 33 33 34 33 B3 16 5C 16"), _e.Data);
@@ -50,7 +50,7 @@ namespace SimulatedConcentrator.Tests
             Entity3762 _e = new Entity3762(
                 new Entity3762.InfoAreaDown(false, 0x12, false, 0, 0, false, false, false, 0, 0),
                 new Entity3762.ApplicationArea(Entity3762.ApplicationArea.AFNType.AFN00H_F1, null), null,
-                new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.CommunicationB));
+                new Entity3762.ControlArea(Entity3762.ControlArea.ControlAreaType.DownStart, Entity3762.ControlArea.CommunicationMode.Broadband));
 
             Assert.Equal(H("68 13 00 43 00 00 00 00 00 12 00 01 00 FF FF 00 00 54 16"), _e.Data);
         }

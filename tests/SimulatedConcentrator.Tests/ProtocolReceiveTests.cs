@@ -68,7 +68,7 @@ namespace SimulatedConcentrator.Tests
         [Fact]
         public void Stream_PartialCorruptAndBackToBackFrames()
         {
-            ProtocolReceiveClass _prc = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType._3761, ProtocolReceiveClass.FrameType._3762);
+            ProtocolReceiveClass _prc = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType.Frame3761, ProtocolReceiveClass.FrameType.Frame3762);
             byte[] _corrupt = (byte[])confirm.Clone();
             _corrupt[_corrupt.Length - 2] = 0x80;//校验和错
 
@@ -77,7 +77,7 @@ namespace SimulatedConcentrator.Tests
             List<ProtocolReceiveClass.DataAnalysisResult> _got = Drain(_prc);
             Assert.Single(_got);
             Assert.Equal(confirm, _got[0].data);
-            Assert.Equal(ProtocolReceiveClass.FrameType.GB_698, _got[0].fType);
+            Assert.Equal(ProtocolReceiveClass.FrameType.Frame3762, _got[0].fType);
 
             //半帧的其余部分 + 坏帧 + 连续两帧（其一为 376.1）
             Feed(_prc, Join(report03.Skip(10).ToArray(), _corrupt, frame3761, confirm));
@@ -85,7 +85,7 @@ namespace SimulatedConcentrator.Tests
             Assert.Equal(3, _got.Count);
             Assert.Equal(report03, _got[0].data);
             Assert.Equal(frame3761, _got[1].data);
-            Assert.Equal(ProtocolReceiveClass.FrameType.GB_3761, _got[1].fType);
+            Assert.Equal(ProtocolReceiveClass.FrameType.Frame3761, _got[1].fType);
             Assert.Equal(confirm, _got[2].data);
 
             //逐字节送入也能切出
@@ -106,18 +106,18 @@ namespace SimulatedConcentrator.Tests
         public void MixedTypes_OuterFrameKeptWhole_And645FramesFromDataUnit()
         {
             //南网用法：1376.2 形帧与 645 帧同时切分，13H F1 内的 645 帧不被拆出
-            ProtocolReceiveClass _prc = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType.Standard, ProtocolReceiveClass.FrameType.Gb645_07);
+            ProtocolReceiveClass _prc = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType.Frame3762, ProtocolReceiveClass.FrameType.Frame645);
             Feed(_prc, Join(up13H, Hex("FE FE FE FE"), reply645));
             List<ProtocolReceiveClass.DataAnalysisResult> _got = Drain(_prc);
             Assert.Equal(2, _got.Count);
             Assert.Equal(up13H, _got[0].data);
-            Assert.Equal(ProtocolReceiveClass.FrameType.GB_698, _got[0].fType);
+            Assert.Equal(ProtocolReceiveClass.FrameType.Frame3762, _got[0].fType);
             Assert.Equal(reply645, _got[1].data);
-            Assert.Equal(ProtocolReceiveClass.FrameType.DT645, _got[1].fType);
+            Assert.Equal(ProtocolReceiveClass.FrameType.Frame645, _got[1].fType);
 
             //数据单元：协议、长度等前导字节和 FE 唤醒字节跳过；1997 帧按控制码标为 JQ97
             byte[] _unit = Join(Hex("02 00 26 00 FE FE FE FE"), reply645, Hex("FE FE"), reply97);
-            List<ProtocolReceiveClass.DataAnalysisResult> _frames = ProtocolReceiveClass.AnalysisByteArray(_unit, ProtocolReceiveClass.FrameType._645);
+            List<ProtocolReceiveClass.DataAnalysisResult> _frames = ProtocolReceiveClass.AnalysisByteArray(_unit, ProtocolReceiveClass.FrameType.Frame645);
             Assert.Equal(2, _frames.Count);
             Assert.Equal(reply645, _frames[0].data);
             Assert.Equal(ProtocolReceiveClass.FrameType.Frame645, _frames[0].fType);
@@ -125,14 +125,14 @@ namespace SimulatedConcentrator.Tests
             Assert.Equal(ProtocolReceiveClass.FrameType.JQ97, _frames[1].fType);
 
             //截断的帧不返回
-            Assert.Empty(ProtocolReceiveClass.AnalysisByteArray(reply645.Take(15).ToArray(), new[] { ProtocolReceiveClass.FrameType.Frame_One }));
+            Assert.Empty(ProtocolReceiveClass.AnalysisByteArray(reply645.Take(15).ToArray(), new[] { ProtocolReceiveClass.FrameType.Frame645 }));
         }
 
         [Fact]
         public void StalePartialFrame_DroppedAfterSilence()
         {
             //68 40 00 声称 64 字节长的残帧挡住了后面的整帧；静默超过间隔后丢弃残帧，整帧交出
-            ProtocolReceiveClass _prc = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType.GDW);
+            ProtocolReceiveClass _prc = new ProtocolReceiveClass(2000, ProtocolReceiveClass.FrameType.Frame3762);
             Feed(_prc, Join(Hex("68 40 00 81 00"), confirm));
             Assert.Empty(Drain(_prc));
             Thread.Sleep(700);

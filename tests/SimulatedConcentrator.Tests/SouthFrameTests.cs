@@ -31,7 +31,7 @@ namespace SimulatedConcentrator.Tests
         public void BuildsAddTaskWithAddressFieldAndSequence()
         {
             Entity3762_SouthNew.ApplicationArea _app = new Entity3762_SouthNew.ApplicationArea(
-                Entity3762_SouthNew.ApplicationArea.DiType.T01, new object[] { 5, 3, 1, 60, read645.Length, read645 }, 0x21, true);
+                Entity3762_SouthNew.ApplicationArea.DiType.AFN02H_F1, new object[] { 5, 3, 1, 60, read645.Length, read645 }, 0x21, true);
             Entity3762_SouthNew _e = new Entity3762_SouthNew(_app, null, new Entity3762_SouthNew.AddressArea(host, meter), 0x100);
 
             // C=60（下行、启动、带地址域）源=主节点 目的=电表（低字节在前）AFN=02 SEQ=21 DI=E8020201
