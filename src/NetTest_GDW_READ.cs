@@ -43,8 +43,7 @@ namespace SimulatedConcentrator
                     {
                         case Model.Entity3762.ApplicationArea.AFNType.AFN00H_F1:
                             timeout = false;
-                            string stateString = netTestState.ToString();
-                            recordLog.ShowSave(_data, stateString + receiveCount, ShowAndSave.Option.SaveAndShow, dtTemp.Ticks);
+                            recordLog.ShowSave(_data, netTestState.ToString() + receiveCount, ShowAndSave.Option.SaveAndShow, dtTemp.Ticks);
                             switch (netTestState)
                             {
                                 case NetTestState.Pause:

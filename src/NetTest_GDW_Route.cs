@@ -72,8 +72,7 @@ namespace SimulatedConcentrator
             #region 应答帧。
             case Entity3762.ApplicationArea.AFNType.AFN00H_F1:
               timeout = false;
-              string strState = netTestState.ToString();
-              recordLog.ShowSave(_data, strState + receiveCount, ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
+              recordLog.ShowSave(_data, netTestState.ToString() + receiveCount, ShowAndSave.Option.SaveAndShow, dtTemp_Start.Ticks, false);//记录收到的数据。
 
               if (netTestState == NetTestState.Pause) { netTestState = nextTestState; }
               else if (netTestState == NetTestState.ClearArchives) { netTestState = NetTestState.RoundInit; }

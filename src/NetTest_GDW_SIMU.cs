@@ -72,8 +72,7 @@ namespace SimulatedConcentrator
                         // 登录，心跳 帧 停止 超时 重启 计时器
                         timeout = false;
 
-                        String str_state = netTestState.ToString();
-                        recordLog.ShowSave(_data, str_type + str_state + receiveCount,
+                        recordLog.ShowSave(_data, str_type + netTestState.ToString() + receiveCount,
                             ShowAndSave.Option.Hide, dt.Ticks);
 
                         // 暂停状态 程序控制

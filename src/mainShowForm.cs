@@ -1455,8 +1455,7 @@ namespace SimulatedConcentrator
         }
         private void Timer_Tick(object sender, EventArgs e)
         {
-            Timer atemp = sender as Timer;
-            atemp.Stop();
+            (sender as Timer).Stop();
 
             recordLog.ShowSave(isInvoked.ToString(), "isInvoked", ShowAndSave.Option.SaveAndShow,0);
 
