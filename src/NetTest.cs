@@ -419,7 +419,7 @@ namespace SimulatedConcentrator
             roundNum = (int)main.netTestMaxRoundNums_numericUpDown.Value;
             DateTime _sTime = DateTime.Now;
             CreatSaveAndShowInfoList(_filePath);
-            recordLog.ShowSave((DateTime.Now - _sTime).Milliseconds.ToString(), "time", ShowAndSave.Option.SaveAndShow, 0, false, true, true);
+            recordLog.ShowSave((DateTime.Now - _sTime).TotalMilliseconds.ToString(), "time", ShowAndSave.Option.SaveAndShow, 0, false, true, true);
             if (CreatMeterList(main.netTestMeterAddress_checkedListBox))
             {
                 //获取控制选项

@@ -62,20 +62,22 @@ namespace SimulatedConcentrator
         {
             imgDataList = new List<byte[]>();
 
-            FileStream stream = new FileStream(_path, FileMode.Open, FileAccess.Read);
-            BinaryReader reader = new BinaryReader(stream);
-            int fileDataLength = 1024;
-            int blockCount = (int)stream.Length / fileDataLength;
-            for (int i = 0; i < blockCount; i++)
+            using (FileStream stream = new FileStream(_path, FileMode.Open, FileAccess.Read))
+            using (BinaryReader reader = new BinaryReader(stream))
             {
-                byte[] data = reader.ReadBytes(fileDataLength);
-                imgDataList.Add(data);
-            }
+                int fileDataLength = 1024;
+                int blockCount = (int)stream.Length / fileDataLength;
+                for (int i = 0; i < blockCount; i++)
+                {
+                    byte[] data = reader.ReadBytes(fileDataLength);
+                    imgDataList.Add(data);
+                }
 
-            if (stream.Length % fileDataLength != 0)
-            {
-                byte[] data = reader.ReadBytes((int)stream.Length - blockCount * fileDataLength);
-                imgDataList.Add(data);
+                if (stream.Length % fileDataLength != 0)
+                {
+                    byte[] data = reader.ReadBytes((int)stream.Length - blockCount * fileDataLength);
+                    imgDataList.Add(data);
+                }
             }
         }
 

@@ -70,7 +70,7 @@ namespace Model
         /// <param name="_isUp">传输方向：true 上行，false 下行</param>
         /// <param name="_seq">帧序号，0x100 取下一个序号</param>
         /// <param name="_frameSeq">覆盖帧序号，0x100 表示沿用应用数据域的序号</param>
-        public Entity3762_SouthNew(ApplicationArea.DiType _diType, byte[] _data, AddressArea _addrArea, bool _isUp, int _seq, int _frameSeq)
+        public Entity3762_SouthNew(ApplicationArea.DiType _diType, object _data, AddressArea _addrArea, bool _isUp, int _seq, int _frameSeq)
             : this(new ApplicationArea(_diType, _data, _seq,
                   _diType != ApplicationArea.DiType.AFN00H_F1 && _diType != ApplicationArea.DiType.AFN00H_F2 && (_isUp || _diType != ApplicationArea.DiType.AFN06H)),
                   _isUp, _addrArea, _frameSeq)

@@ -38,5 +38,16 @@ namespace SimulatedConcentrator.Tests
                 Assert.Equal("00000000000" + (_row - 1), _node.Cell(_row, 2).GetString());
             }
         }
+
+        [Fact]
+        public void GdwUpgradeReleasesTheFileAfterReadingIt()
+        {
+            string _bin = Path.Combine(Path.GetTempPath(), "sc_iap_" + System.Guid.NewGuid().ToString("N") + ".bin");
+            File.WriteAllBytes(_bin, new byte[1500]);
+
+            new NetTest_IAP(null, null, _bin, "子节点模块", 1);
+            File.Open(_bin, FileMode.Open, FileAccess.Write, FileShare.None).Dispose();
+            File.Delete(_bin);
+        }
     }
 }

@@ -39,6 +39,9 @@ namespace SimulatedConcentrator.Tests
             Assert.Equal(Hex("68 2E 00 60 66 55 44 33 22 11 01 00 00 00 00 00 02 21 01 02 02 E8 05 00 83 3C 00 10 "
                 + "68 01 00 00 00 00 00 68 11 04 33 33 34 33 B3 16 26 16"), _e.Data);
             Assert.Equal(0x21, _app.SequenceNum);
+            // 按数据标识组帧，内容同上
+            Assert.Equal(_e.Data, new Entity3762_SouthNew(Entity3762_SouthNew.ApplicationArea.DiType.AFN02H_F1,
+                new object[] { 5, 3, 1, 60, read645.Length, read645 }, new Entity3762_SouthNew.AddressArea(host, meter), false, 0x21, 0x100).Data);
         }
 
         [Fact]
