@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.IO;
+using System.Windows.Forms;
 
 namespace SimulatedConcentrator
 {
@@ -35,8 +36,9 @@ namespace SimulatedConcentrator
             {
                 XMLDoc.Load(m_XmlFilePath);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show("用例文件读取失败：" + ex.Message);
                 return result;
             }
             
@@ -47,7 +49,7 @@ namespace SimulatedConcentrator
             }
 
             int chapterOrder = 1;
-            foreach (XmlElement node in rootElement.ChildNodes)
+            foreach (XmlElement node in rootElement.ChildNodes.OfType<XmlElement>())
             {
                 bool IsBeijingCases = false;
                 if (node.GetAttribute("name").Contains(@"北京电科院送检"))
@@ -68,7 +70,7 @@ namespace SimulatedConcentrator
             ///
             /// 属于Case节点
             ///
-            if (nodeName != "cco" && nodeName != "sta" && nodeName != "cco/sta" && node.ChildNodes.Count < 1)
+            if (parent != null && nodeName != "cco" && nodeName != "sta" && nodeName != "cco/sta" && node.ChildNodes.OfType<XmlElement>().Count() < 1)
             {
                 parent.childCaseCnt++;
                 var caseNode = new XNode
@@ -88,7 +90,7 @@ namespace SimulatedConcentrator
                 branchNode.name = node.GetAttribute("name");
 
                 int caseOrdor = 1;
-                foreach (XmlElement childNode in node.ChildNodes)
+                foreach (XmlElement childNode in node.ChildNodes.OfType<XmlElement>())
                 {
                     ParseXcaseBranch(childNode, branchNode, ref xnodeList, caseID + "." + caseOrdor++, isBeijingCases);
                 }

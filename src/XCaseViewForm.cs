@@ -166,7 +166,7 @@ namespace SimulatedConcentrator
                 if (string.IsNullOrEmpty(Label_Statistics.Text))
                     return;
                 string[] text = Label_Statistics.Text.Split(':');
-                if (text == null && text.Length < 2)
+                if (text == null || text.Length < 2)
                     return;
                 if (isUsrStop)
                 {

@@ -1536,6 +1536,10 @@ namespace SimulatedConcentrator
             {
                 this.netTestIAP_comboBox.Enabled = true;
             }
+            else
+            {
+                this.netTestIAP_comboBox.Enabled = false;
+            }
         }
 
         private void netTestLimitRoundTimeEn_checkBox_CheckedChanged(object sender, EventArgs e)
@@ -1555,7 +1559,10 @@ namespace SimulatedConcentrator
             if (returnValue.enable)
             {
                 netTestStart_button.Enabled = true;
-                netTestSerialPortSet.portSet.port.BaudRate = Int32.Parse(this.netTestSwitchBaudRate_comboBox.SelectedItem.ToString());
+                if (netTestSwitchBaudrateEn_checkBox.Checked)
+                {
+                    netTestSerialPortSet.portSet.port.BaudRate = Int32.Parse(this.netTestSwitchBaudRate_comboBox.SelectedItem.ToString());
+                }
                 netTestSerialPortSet.portSet.port.ReadBufferSize = 40960;
             }
             else
@@ -1735,6 +1742,10 @@ namespace SimulatedConcentrator
                 sPort.Parity = System.IO.Ports.Parity.Even;
                 sPort.DataBits = 8;
                 sPort.StopBits = System.IO.Ports.StopBits.One;
+                if (netTestSerialPortSet != null)
+                {
+                    netTestSerialPortSet.Dispose();
+                }
                 netTestSerialPortSet = new UniversalForm.SerialPortSet(this.sPort);
                 netTestSerialPortSet.ReturnResult += netTestSerialPortSet_ReturnResult;
                 SimulatedConcentrator.Properties.Settings.Default.netTestSettingsListPath = filePath;

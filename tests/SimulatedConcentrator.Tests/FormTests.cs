@@ -35,6 +35,15 @@ namespace SimulatedConcentrator.Tests
             Assert.Equal("16标准_南网并发", _host.Get(() => _host.Find<ComboBox>("netTestConcentratorType_comboBox").SelectedItem.ToString()));
             Assert.Equal(10, _host.Get(() => _host.Find<CheckedListBox>("netTestDataUnit_checkedListBox").CheckedItems.Count));
             Assert.Equal("加载默认配置", Status(_host));
+
+            // 升级目标只在 16标准_国网升级 下可选
+            ComboBox _type = _host.Find<ComboBox>("netTestConcentratorType_comboBox");
+            MethodInfo _closed = typeof(ComboBox).GetMethod("OnDropDownClosed", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (string _item in new[] { "16标准_国网升级", "16标准_国网并发" })
+            {
+                _host.Do(() => { _type.SelectedItem = _item; _closed.Invoke(_type, new object[] { EventArgs.Empty }); });
+            }
+            Assert.False(_host.Get(() => _host.Find<ComboBox>("netTestIAP_comboBox").Enabled));
         }
 
         [Fact]
@@ -75,6 +84,12 @@ namespace SimulatedConcentrator.Tests
             Assert.Equal(10, _host.Get(() => _host.Find<CheckedListBox>("netTestDataUnit_checkedListBox").CheckedItems.Count));
             Assert.Equal("加载配置文件：" + _ini, Status(_host));
 
+            // 再次载入：原串口设置对话框被释放
+            Form _dialog = _host.Field<UniversalForm.SerialPortSet>("netTestSerialPortSet");
+            UniversalProject.DialogFilePath.PresetPath = _ini;
+            _host.Click("netTestLoadSettingFile_button");
+            Assert.True(_host.Get(() => _dialog.IsDisposed));
+
             // 再次启动时载入最后使用的配置文件（从磁盘重读设置，如同新启动）
             Properties.Settings.Default.Reload();
             FormHost _next = FormHost.Start();
@@ -108,12 +123,14 @@ namespace SimulatedConcentrator.Tests
             _host.Do(() =>
             {
                 _dialog.Controls.Find("portName_comboBox", true)[0].Text = "COM1";
-                _dialog.Controls.Find("baudRate_comboBox", true)[0].Text = "9600";
+                _dialog.Controls.Find("baudRate_comboBox", true)[0].Text = "115200";
                 ((Button)_dialog.Controls.Find("ok_button", true)[0]).PerformClick();
             });
 
             Assert.True(FormHost.WaitFor(() => _host.Get(() => _host.Find<Button>("netTestStart_button").Enabled), 5000));
             Assert.Equal("COM1", _host.Get(() => ((UniversalForm.SerialPortSet)_dialog).portSet.port.PortName));
+            // 未勾选切换波特率：保留所选波特率
+            Assert.Equal(115200, _host.Get(() => ((UniversalForm.SerialPortSet)_dialog).portSet.port.BaudRate));
 
             // 没有表地址时开始测试：提示后开始按钮仍可用
             _host.Do(() => _host.Find<CheckedListBox>("netTestMeterAddress_checkedListBox").Items.Clear());
@@ -179,6 +196,28 @@ namespace SimulatedConcentrator.Tests
             Assert.Equal(1, _host.Get(() => _tree.Nodes[0].ImageIndex));
             _clickFirst();
             Assert.Equal(0, _host.Get(() => _grid.Rows.Count));
+
+            // 标签无半角冒号（如开始执行时的“正在执行用例：”）时停止不改写标签
+            XCaseViewForm _xcase = (XCaseViewForm)_view;
+            _xcase.StartExecutingXCase();
+            _xcase.StopOfUpdateTitleInf(false);
+            Assert.Equal("正在执行用例：", _host.Get(() => _host.Find<Label>("Label_Statistics").Text));
+        }
+
+        [Fact]
+        public void CaseFileWithCommentAndEmptyBranchLoads()
+        {
+            string _dir = NewFolder();
+            File.WriteAllText(Path.Combine(_dir, "TestCases.xml"), "<HT_TreeCase><!-- 注释 --><Branch name=\"空\" />"
+                + "<Branch name=\"应用层\"><Chapter name=\"一\"><!-- 注释 --><Target name=\"CCO\"><Case name=\"抄表\" Handler=\"h\" /></Target></Chapter></Branch></HT_TreeCase>");
+            string _cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = _dir;
+            File_TreeXCase _file = new File_TreeXCase();
+            Environment.CurrentDirectory = _cwd;
+
+            XNode[] _nodes = _file.ReadTreeXCase().ToArray();
+            Assert.Equal(new[] { "空", "应用层" }, _nodes.Select(n => n.name).ToArray());
+            Assert.Equal(1u, _nodes[1].childCaseCnt);
         }
 
         [Fact]
