@@ -1079,8 +1079,8 @@ namespace SimulatedConcentrator
             {
                 Entity3762.NodeInfo10F21 _temp = _dt10_F21.NodeList[i];
 
-                if (_temp.Level == 0)
-                {//节点层级为0 不统计 且继续抄读本单元
+                if (_temp.Level == 0 && !(this is NetTest_IAP))
+                {//节点层级为0 不统计 且继续抄读本单元（升级时层级为0的本地通信模块本身也要在网）
                     continue;
                 }
 
